@@ -1,0 +1,34 @@
+using UnityEngine;
+
+public class Crate : Entity
+{
+    public Crate()
+    {
+    }
+
+    public override void initialize(GameController p_controller, int p_layer)
+    {
+        base.initialize(p_controller, p_layer);
+        id = 2;
+        falls = true;
+        team = 1;
+        indestructible = true;
+        setRenderOrder(1);
+    }
+
+    public override void planMove()
+    {
+        fallCheck();
+        base.planMove();
+    }
+
+    public override void checkCollision(bool init = false)
+    {
+        // Crates destroy enemy-layer missiles that enter their cell but take no damage themselves.
+        if (m_map.hasEntity(3, position))
+        {
+            Entity missile = m_map.getEntity(3, position);
+            missile.death();
+        }
+    }
+}
