@@ -1,0 +1,190 @@
+// The example host: does the engine's part for the game. It loads the first scene's content (the
+// Application prefab), then runs frames from commands typed or piped on standard input, and prints
+// what was logged (sounds, urls, ads) and the screen as text. No game rules live here.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class Program
+{
+    private const int INPUT_FRAMES = 30;
+
+    public static int Main(string[] p_args)
+    {
+        for (int l_i = 0; l_i < p_args.Length; l_i++)
+        {
+            if (p_args[l_i] == "--platform" && l_i + 1 < p_args.Length)
+            {
+                Application.platform = Enum.Parse<RuntimePlatform>(p_args[++l_i]);
+            }
+            else if (p_args[l_i] == "--offline")
+            {
+                Application.internetReachability = NetworkReachability.NotReachable;
+            }
+        }
+
+        Engine.Reset();
+        Engine.Start();
+        UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Application"));
+        Engine.Step();
+        printLog();
+
+        string l_line;
+        while (!Application.quitRequested && (l_line = Console.ReadLine()) != null)
+        {
+            string[] l_words = l_line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (l_words.Length == 0)
+            {
+                continue;
+            }
+            Console.WriteLine("> " + l_line.Trim());
+            if (!run(l_words))
+            {
+                break;
+            }
+            printLog();
+            Console.WriteLine(screen());
+        }
+        if (Application.quitRequested)
+        {
+            Console.WriteLine("The game quit.");
+        }
+        return 0;
+    }
+
+    private static bool run(string[] p_words)
+    {
+        string l_argument = p_words.Length > 1 ? p_words[1] : string.Empty;
+        Vector2 l_centre = new Vector2(Screen.width / 2f, Screen.height / 2f);
+        switch (p_words[0])
+        {
+            case "frames":
+                Engine.Frames(int.Parse(l_argument));
+                break;
+            case "click":
+                if (!Engine.Click(l_argument))
+                {
+                    Console.WriteLine("No active button or UI object named " + l_argument);
+                }
+                Engine.Frames(INPUT_FRAMES);
+                break;
+            case "swipe":
+                Vector2 l_direction = l_argument switch
+                {
+                    "left" => Vector2.left,
+                    "right" => Vector2.right,
+                    "up" => Vector2.up,
+                    "down" => Vector2.down,
+                    _ => Vector2.zero
+                };
+                if (l_direction == Vector2.zero)
+                {
+                    Console.WriteLine("swipe left|right|up|down");
+                    break;
+                }
+                Engine.PointerDown(l_centre);
+                Engine.Frames(3);
+                Engine.PointerUp(l_centre + l_direction * 200f);
+                Engine.Frames(INPUT_FRAMES);
+                break;
+            case "tap":
+                Engine.PointerDown(l_centre);
+                Engine.Step();
+                Engine.PointerUp(l_centre);
+                Engine.Frames(INPUT_FRAMES);
+                break;
+            case "key":
+                Engine.KeyDown(Enum.Parse<KeyCode>(l_argument));
+                Engine.Frames(INPUT_FRAMES);
+                break;
+            case "screen":
+                break;
+            case "quit":
+                return false;
+            default:
+                Console.WriteLine("Commands: frames N, click NAME, swipe left|right|up|down, tap, key NAME, screen, quit");
+                break;
+        }
+        return true;
+    }
+
+    private static void printLog()
+    {
+        foreach (string l_line in Engine.TakeLog())
+        {
+            Console.WriteLine("  | " + l_line);
+        }
+    }
+
+    private static string screen()
+    {
+        StringBuilder l_text = new StringBuilder();
+        foreach (View l_view in UnityEngine.Object.FindObjectsOfType<View>().Where(x => x.gameObject.activeInHierarchy))
+        {
+            l_text.AppendLine("[" + l_view.name.Replace("(Clone)", string.Empty) + "]");
+            foreach (Button l_button in l_view.GetComponentsInChildren<Button>())
+            {
+                l_text.AppendLine("  button " + l_button.name + (l_button.interactable ? string.Empty : " (not interactable)"));
+            }
+            foreach (Text l_label in l_view.GetComponentsInChildren<Text>())
+            {
+                if (!string.IsNullOrEmpty(l_label.text))
+                {
+                    l_text.AppendLine("  text " + l_label.name + ": " + l_label.text);
+                }
+            }
+        }
+        MapController l_map = UnityEngine.Object.FindObjectOfType<MapController>();
+        if (l_map != null && l_map.level != null)
+        {
+            l_text.Append(map(l_map));
+        }
+        return l_text.ToString();
+    }
+
+    /// <summary>
+    /// One letter a cell, from the highest layer that holds a live entity there; the legend names
+    /// each letter's class.
+    /// </summary>
+    private static string map(MapController p_map)
+    {
+        Dictionary<Vector2, Entity> l_cells = new Dictionary<Vector2, Entity>();
+        foreach (Entity l_entity in UnityEngine.Object.FindObjectsOfType<Entity>())
+        {
+            if (!l_entity.active || l_entity.erased)
+            {
+                continue;
+            }
+            if (!l_cells.TryGetValue(l_entity.position, out Entity l_other) || l_other.layer < l_entity.layer)
+            {
+                l_cells[l_entity.position] = l_entity;
+            }
+        }
+        Dictionary<string, char> l_letters = new Dictionary<string, char>();
+        StringBuilder l_text = new StringBuilder("map " + p_map.level.name + "\n");
+        for (int l_y = p_map.level.height; l_y > 0; l_y--)
+        {
+            for (int l_x = 0; l_x < p_map.level.width; l_x++)
+            {
+                l_text.Append(l_cells.TryGetValue(new Vector2(l_x, l_y), out Entity l_entity) ? letter(l_letters, l_entity) : '.');
+            }
+            l_text.Append('\n');
+        }
+        l_text.AppendLine("legend: " + string.Join(", ", l_letters.Select(x => x.Value + " " + x.Key)));
+        return l_text.ToString();
+    }
+
+    private static char letter(Dictionary<string, char> p_letters, Entity p_entity)
+    {
+        string l_kind = p_entity.GetType().Name;
+        if (!p_letters.TryGetValue(l_kind, out char l_letter))
+        {
+            l_letter = l_kind == "Player" ? '@' : l_kind == "TiledWall" ? '#' : "ABCDEFGIJKLMNOQRSTUVWXYZabcdefghijklmnopqrstuvwxyz"[p_letters.Count(x => x.Key != "Player" && x.Key != "TiledWall")];
+            p_letters[l_kind] = l_letter;
+        }
+        return l_letter;
+    }
+}
