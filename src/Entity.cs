@@ -73,6 +73,13 @@ public class Entity : MonoBehaviour
     // CONSTANTS
     public const int PLAYER = 1 << 0;
     public const int ENEMY = 1 << 1;
+    public const int WALL = 0x1;
+    public const int WALL_CELING = 0x2;
+    public const int EXIT = 0x80;
+    public const int BREAKABLE_WALL = 0x800;
+    public const int NO_STAKE_WALL = WALL | BREAKABLE_WALL;
+    public const int DOOR = 0x2000;
+    public const int CHASER_PICK_UP = 0x8000;
 
     /// <summary>
     /// Subclasses call this first and then overwrite id, team and sort order, so the PLAYER id set

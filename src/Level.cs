@@ -16,6 +16,14 @@ public class Level
     public List<NodePath> paths;
     public static string[] LAYER_NAMES = { "background", "tile", "entity", "playerMissile", "enemyMissile", "levelControl" };
 
+    public const int WALL = 0x1;
+    public const int LADDER = 0x2;
+    public const int MISSILE = 0x2;
+    public const int ROAD = 0x20;
+    public const int MOVABLE = 0x200;
+
+    public enum ENTITY_LAYER { Background = -1 }
+
     public Level()
     {
     }

@@ -42,7 +42,7 @@ public class Missile : Entity
         setRenderOrder(2);
         m_renderer.sortingOrder = 199;
 
-        Character enemy = m_map.getEntity(Map.ENTITIES_LAYER, position) as Character;
+        Character enemy = m_map.getEntity(MapController.ENTITY_LAYER, position) as Character;
 
         // The missile breaks even on an indestructible enemy; only the hit is skipped. Enemies
         // that are death diving are passed through.
@@ -59,8 +59,8 @@ public class Missile : Entity
         direction = looking;
         // check if character is on other side of wall
 
-        Entity l_wall = m_map.getEntity(Map.WALLS_LAYER, position + direction);
-        Entity closeWall = m_map.getEntity(Map.WALLS_LAYER, position);
+        Entity l_wall = m_map.getEntity(MapController.PHYSICS_LAYER, position + direction);
+        Entity closeWall = m_map.getEntity(MapController.PHYSICS_LAYER, position);
 
         // A breakable wall in the current or next cell always stops the missile, so these tests
         // must run before the generic WALL test.
@@ -91,7 +91,7 @@ public class Missile : Entity
 			return;
         }
 
-        Entity player = m_map.getEntity(Map.ENTITIES_LAYER, position + direction);
+        Entity player = m_map.getEntity(MapController.ENTITY_LAYER, position + direction);
         if (player != null && (player.id & Entity.DOOR) != 0) {
             death();
         } else {
@@ -107,13 +107,13 @@ public class Missile : Entity
     {
         m_renderer.maskInteraction = SpriteMaskInteraction.None;
         m_map.removeEntity(layer, this);
-        if (!m_map.containsObject(Map.WALLS_LAYER, position, Entity.WALL_CELING)) {
-            layer = Map.WALLS_LAYER;
+        if (!m_map.containsObject(MapController.PHYSICS_LAYER, position, Entity.WALL_CELING)) {
+            layer = MapController.PHYSICS_LAYER;
             id = Entity.WALL_CELING;
             m_map.addEntity(layer, this);
         }
 
-        if (!m_map.containsObject(Map.ENTITIES_LAYER, position, Entity.PLAYER)) {
+        if (!m_map.containsObject(MapController.ENTITY_LAYER, position, Entity.PLAYER)) {
             m_animator.Play("PIN");
         } else {
             m_animator.Play("PIN");
@@ -156,8 +156,8 @@ public class Missile : Entity
         string animation = p_meta.values["animation"].ToString();
         if (animation.Equals("PIN") || animation.Equals("PINNED")) {
             m_animator.Play("PINNED");
-            if (!m_map.containsObject(Map.WALLS_LAYER, position, WALL_CELING)) {
-                layer = Map.WALLS_LAYER;
+            if (!m_map.containsObject(MapController.PHYSICS_LAYER, position, WALL_CELING)) {
+                layer = MapController.PHYSICS_LAYER;
                 id = WALL_CELING;
                 m_map.addEntity(layer, this);
             }

@@ -149,7 +149,7 @@ public class Player : Character
                 if (direction.Equals(Vector2.up)) {
                     // A WALL_CELING in the cell, such as a pinned stake, means climbing. Without
                     // one it is a jump.
-                    if (m_map.containsObject(Map.WALLS_LAYER, position, WALL_CELING)) {
+                    if (m_map.containsObject(MapController.PHYSICS_LAYER, position, WALL_CELING)) {
                         if (!m_animator.currentAnimationName.Equals(climbAnimation)) {
                             m_animator.Play(climbAnimation);
                         }
@@ -159,7 +159,7 @@ public class Player : Character
                         }
                     }
                 } else if (direction.Equals(Vector2.down)) {
-                    if (m_map.containsObject(Map.WALLS_LAYER, position, WALL_CELING)) {
+                    if (m_map.containsObject(MapController.PHYSICS_LAYER, position, WALL_CELING)) {
                         if (!m_animator.currentAnimationName.Equals(climbAnimation)) {
                             m_animator.Play(climbAnimation);
                         }
@@ -179,7 +179,7 @@ public class Player : Character
             // After a vertical step the hunter keeps the jump or fall pose while the map says he
             // can fall.
             if (lastDirection.Equals(Vector2.up) || lastDirection.Equals(Vector2.down)) {
-                if (m_map.containsObject(Map.WALLS_LAYER, position, WALL_CELING)) {
+                if (m_map.containsObject(MapController.PHYSICS_LAYER, position, WALL_CELING)) {
                     if (!m_animator.currentAnimationName.Equals(climbAnimation)) {
                         m_animator.Play(climbAnimation);
                     }
@@ -201,7 +201,7 @@ public class Player : Character
                     }
                 }
             } else {
-                if (m_map.containsObject(Map.WALLS_LAYER, position, WALL_CELING)) {
+                if (m_map.containsObject(MapController.PHYSICS_LAYER, position, WALL_CELING)) {
                     if (!m_animator.currentAnimationName.Equals(climbAnimation)) {
                         m_animator.Play(climbAnimation);
                     }
@@ -261,8 +261,8 @@ public class Player : Character
     {
         // Checks run in order and the first lethal one returns: an enemy missile (which dies too),
         // then a deadly wall-layer entity, then a ghost.
-        if (m_map.hasEntity(Map.MISSILES_LAYER, position)) {
-            Entity missile = m_map.getEntity(Map.MISSILES_LAYER, position);
+        if (m_map.hasEntity(MapController.ENEMY_MISSILE_LAYER, position)) {
+            Entity missile = m_map.getEntity(MapController.ENEMY_MISSILE_LAYER, position);
             if (missile.team != team) {
                 missile.death(); // kill missile
                 death(); // and me
@@ -270,8 +270,8 @@ public class Player : Character
             }
         }
         // check if ground layer has some death entity
-        if (m_map.hasEntity(Map.WALLS_LAYER, position)) {
-            Entity entity = m_map.getEntity(Map.WALLS_LAYER, position);
+        if (m_map.hasEntity(MapController.PHYSICS_LAYER, position)) {
+            Entity entity = m_map.getEntity(MapController.PHYSICS_LAYER, position);
 
             // player killed
             if ((entity.id & 256) != 0) {

@@ -33,7 +33,7 @@ public class Portcullis : Entity
     {
         base.initialize(p_controller, p_layer);
         id = NO_STAKE_WALL;
-        layer = Map.WALLS_LAYER;
+        layer = MapController.PHYSICS_LAYER;
         team = 1;
         direction = Vector2.zero;
         setRenderOrder(0);
@@ -57,7 +57,7 @@ public class Portcullis : Entity
         // direction reports the move.
         if (m_open) {
             if (m_length > 0) {
-                m_map.removeEntity(Map.WALLS_LAYER, this, m_headPosition);
+                m_map.removeEntity(MapController.PHYSICS_LAYER, this, m_headPosition);
                 m_length--;
                 direction = Vector2.up;
                 AudioManager.Instance.playDistanceSound("Portcullis/Move", m_controller.player.position, position, 6);
@@ -73,14 +73,14 @@ public class Portcullis : Entity
         // Stops at row 0, at any wall-layer entity, or at an indestructible entity. Destructible
         // ones don't block, and checkCollision kills Characters at the head.
         if (m_headFuturePosition.y >= 0) {
-            Entity entity = m_map.getEntity(Map.ENTITIES_LAYER, m_headFuturePosition);
-            Entity trap = m_map.getEntity(Map.WALLS_LAYER, m_headFuturePosition);
+            Entity entity = m_map.getEntity(MapController.ENTITY_LAYER, m_headFuturePosition);
+            Entity trap = m_map.getEntity(MapController.PHYSICS_LAYER, m_headFuturePosition);
 
             if (trap == null) {
                 if (entity == null || (entity != null && !entity.indestructible)) { 
                     m_length++;
                     Debug.LogFormat("adding port to {0}", m_headPosition);
-                    m_map.addEntity(Map.WALLS_LAYER, this, m_headPosition);
+                    m_map.addEntity(MapController.PHYSICS_LAYER, this, m_headPosition);
                     return true;
                 }
             }
@@ -90,7 +90,7 @@ public class Portcullis : Entity
 
     public override void checkCollision(bool init = false)
     {
-        Entity entity = m_map.getEntity(Map.ENTITIES_LAYER, m_headPosition);
+        Entity entity = m_map.getEntity(MapController.ENTITY_LAYER, m_headPosition);
         
         if (entity != null && entity is Character) {
             entity.death();
@@ -98,7 +98,7 @@ public class Portcullis : Entity
 
         // The gate is open exactly while something stands on the switch cell, with sound and
         // animation only when that changes. Needs setSwitch first.
-        entity = m_map.getEntity(Map.ENTITIES_LAYER, m_switchPos);
+        entity = m_map.getEntity(MapController.ENTITY_LAYER, m_switchPos);
 
         if (null != entity) {
             if (!m_open) {
@@ -139,7 +139,7 @@ public class Portcullis : Entity
         for (int i = 1; i < m_length + 1; i++) {
             Vector2 l_pos = new Vector2(position.x, position.y - i);
             Debug.LogFormat("adding port {0}", l_pos);
-            m_map.addEntity(Map.WALLS_LAYER, this, l_pos);
+            m_map.addEntity(MapController.PHYSICS_LAYER, this, l_pos);
         }
         
         if (m_open) {

@@ -1,0 +1,9 @@
+// Stand-in for UnityEngine.Bounds (Unity engine): an axis-aligned box by centre and size (only declared by src/).
+namespace UnityEngine
+{
+    public struct Bounds
+    {
+        public Vector3 center;
+        public Vector3 size;
+    }
+}
