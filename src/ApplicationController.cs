@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Purchasing;
 
@@ -181,7 +182,7 @@ public class ApplicationController : MonoBehaviour
             m_playerData = new PlayerData();
             m_playerData.playMusic = true;
             m_playerData.playSound = true;
-            m_playerData.levelData = new System.Collections.Generic.List<PlayerLevelData>();
+            m_playerData.levelData = new List<PlayerLevelData>();
         }
         else
         {

@@ -13,7 +13,7 @@ public class GameService
 
     public GameService()
     {
-        Social.localUser.Authenticate(onAuthenticated);
+        Social.localUser.Authenticate(p_success => { });
     }
 
     public void defeatDracula()
@@ -35,17 +35,6 @@ public class GameService
 
     private void reportAchievement(string p_id)
     {
-        Social.ReportProgress(p_id, 100.0, onReported);
-    }
-
-    private void onAuthenticated(bool p_success)
-    {
-        Debug.Log("game service sign-in " + (p_success ? "succeeded" : "failed"));
-    }
-
-    private void onReported(bool p_success)
-    {
-        if (!p_success)
-            Debug.Log("game service: achievement not reported");
+        Social.ReportProgress(p_id, 100.0, p_success => { });
     }
 }
