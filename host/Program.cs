@@ -12,6 +12,8 @@ public static class Program
 {
     private const int INPUT_FRAMES = 30;
 
+    private static readonly Dictionary<string, char> s_letters = new Dictionary<string, char>();
+
     public static int Main(string[] p_args)
     {
         for (int l_i = 0; l_i < p_args.Length; l_i++)
@@ -119,23 +121,27 @@ public static class Program
         }
     }
 
+    /// <summary>
+    /// The open views, then what shows outside them: a faded-in canvas group (the promotion popup,
+    /// the transition) or the purchase overlay; then the map while a level is loaded.
+    /// </summary>
     private static string screen()
     {
         StringBuilder l_text = new StringBuilder();
         foreach (View l_view in UnityEngine.Object.FindObjectsOfType<View>().Where(x => x.gameObject.activeInHierarchy))
         {
-            l_text.AppendLine("[" + l_view.name.Replace("(Clone)", string.Empty) + "]");
-            foreach (Button l_button in l_view.GetComponentsInChildren<Button>())
+            section(l_text, l_view);
+        }
+        foreach (CanvasGroup l_group in UnityEngine.Object.FindObjectsOfType<CanvasGroup>())
+        {
+            if (l_group.gameObject.activeInHierarchy && l_group.alpha > 0f && !insideView(l_group.transform))
             {
-                l_text.AppendLine("  button " + l_button.name + (l_button.interactable ? string.Empty : " (not interactable)"));
+                section(l_text, l_group);
             }
-            foreach (Text l_label in l_view.GetComponentsInChildren<Text>())
-            {
-                if (!string.IsNullOrEmpty(l_label.text))
-                {
-                    l_text.AppendLine("  text " + l_label.name + ": " + l_label.text);
-                }
-            }
+        }
+        foreach (PurchaseLoading l_overlay in UnityEngine.Object.FindObjectsOfType<PurchaseLoading>().Where(x => x.gameObject.activeInHierarchy))
+        {
+            section(l_text, l_overlay);
         }
         MapController l_map = UnityEngine.Object.FindObjectOfType<MapController>();
         if (l_map != null && l_map.level != null)
@@ -143,6 +149,27 @@ public static class Program
             l_text.Append(map(l_map));
         }
         return l_text.ToString();
+    }
+
+    private static bool insideView(Transform p_transform)
+    {
+        return p_transform != null && (p_transform.GetComponent<View>() != null || insideView(p_transform.parent));
+    }
+
+    private static void section(StringBuilder p_text, Component p_root)
+    {
+        p_text.AppendLine("[" + p_root.name.Replace("(Clone)", string.Empty) + "]");
+        foreach (Button l_button in p_root.GetComponentsInChildren<Button>())
+        {
+            p_text.AppendLine("  button " + l_button.name + (l_button.interactable ? string.Empty : " (not interactable)"));
+        }
+        foreach (Text l_label in p_root.GetComponentsInChildren<Text>())
+        {
+            if (!string.IsNullOrEmpty(l_label.text))
+            {
+                p_text.AppendLine("  text " + l_label.name + ": " + l_label.text);
+            }
+        }
     }
 
     /// <summary>
@@ -163,27 +190,40 @@ public static class Program
                 l_cells[l_entity.position] = l_entity;
             }
         }
-        Dictionary<string, char> l_letters = new Dictionary<string, char>();
+        HashSet<string> l_shown = new HashSet<string>();
         StringBuilder l_text = new StringBuilder("map " + p_map.level.name + "\n");
         for (int l_y = p_map.level.height; l_y > 0; l_y--)
         {
             for (int l_x = 0; l_x < p_map.level.width; l_x++)
             {
-                l_text.Append(l_cells.TryGetValue(new Vector2(l_x, l_y), out Entity l_entity) ? letter(l_letters, l_entity) : '.');
+                if (l_cells.TryGetValue(new Vector2(l_x, l_y), out Entity l_entity))
+                {
+                    l_shown.Add(l_entity.GetType().Name);
+                    l_text.Append(letter(l_entity));
+                }
+                else
+                {
+                    l_text.Append('.');
+                }
             }
             l_text.Append('\n');
         }
-        l_text.AppendLine("legend: " + string.Join(", ", l_letters.Select(x => x.Value + " " + x.Key)));
+        l_text.AppendLine("legend: " + string.Join(", ", s_letters.Where(x => l_shown.Contains(x.Key)).Select(x => x.Value + " " + x.Key)));
         return l_text.ToString();
     }
 
-    private static char letter(Dictionary<string, char> p_letters, Entity p_entity)
+    /// <summary>
+    /// A class keeps its letter for the whole run: the hunter '@', walls '#', the others the first
+    /// free letter of their class name, upper case first.
+    /// </summary>
+    private static char letter(Entity p_entity)
     {
         string l_kind = p_entity.GetType().Name;
-        if (!p_letters.TryGetValue(l_kind, out char l_letter))
+        if (!s_letters.TryGetValue(l_kind, out char l_letter))
         {
-            l_letter = l_kind == "Player" ? '@' : l_kind == "TiledWall" ? '#' : "ABCDEFGIJKLMNOQRSTUVWXYZabcdefghijklmnopqrstuvwxyz"[p_letters.Count(x => x.Key != "Player" && x.Key != "TiledWall")];
-            p_letters[l_kind] = l_letter;
+            string l_choices = l_kind == "Player" ? "@" : l_kind == "TiledWall" ? "#" : l_kind.ToUpper() + l_kind.ToLower() + "ABCDEFGHIJKLMNOPQRSTUVWXYZ";
+            l_letter = l_choices.First(x => !s_letters.ContainsValue(x));
+            s_letters[l_kind] = l_letter;
         }
         return l_letter;
     }

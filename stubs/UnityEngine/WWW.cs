@@ -1,20 +1,20 @@
 // Stand-in for UnityEngine.WWW (Unity engine): a real HTTP GET with HttpClient, which honours the standard
-// http_proxy variable. A coroutine waits on it until isDone. texture is a Texture2D of the PNG's size (from
+// http_proxy variable. The first frame that asks isDone waits for the answer, so what a run sees does not
+// depend on how fast the frames are pumped. texture is a Texture2D of the PNG's size (from
 // its header; 8 x 8 when the bytes are no PNG). With Application.internetReachability NotReachable it
 // fails at once, as a phone without a connection would.
 using System;
 using System.Net.Http;
 using System.Text;
-using System.Threading;
 using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    public class WWW : IDisposable
+    public class WWW
     {
         private static readonly HttpClient s_client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 
-        private readonly CancellationTokenSource m_cancel = new CancellationTokenSource();
+        private readonly Task m_request;
         private volatile bool m_done;
         private byte[] m_bytes = new byte[0];
         private string m_error;
@@ -30,16 +30,16 @@ namespace UnityEngine
                 m_done = true;
                 return;
             }
-            Task.Run(get);
+            m_request = Task.Run(get);
         }
 
         private async Task get()
         {
             try
             {
-                using (HttpResponseMessage l_response = await s_client.GetAsync(url, m_cancel.Token))
+                using (HttpResponseMessage l_response = await s_client.GetAsync(url))
                 {
-                    m_bytes = await l_response.Content.ReadAsByteArrayAsync(m_cancel.Token);
+                    m_bytes = await l_response.Content.ReadAsByteArrayAsync();
                     if (!l_response.IsSuccessStatusCode)
                     {
                         m_error = (int)l_response.StatusCode + " " + l_response.ReasonPhrase;
@@ -53,7 +53,14 @@ namespace UnityEngine
             m_done = true;
         }
 
-        public bool isDone => m_done;
+        public bool isDone
+        {
+            get
+            {
+                m_request?.Wait();
+                return m_done;
+            }
+        }
 
         // Like Unity, the results are empty (error null) until the request is done.
         public string error => m_done ? m_error : null;
@@ -71,11 +78,6 @@ namespace UnityEngine
                 int l_height = l_png ? (l_b[20] << 24) | (l_b[21] << 16) | (l_b[22] << 8) | l_b[23] : 8;
                 return new Texture2D(url, l_width, l_height);
             }
-        }
-
-        public void Dispose()
-        {
-            m_cancel.Cancel();
         }
     }
 }
