@@ -1,5 +1,5 @@
 // Stand-in for DOTween's shortcut and settings extension methods (DOTween library): DOScale, DOFade,
-// DOColor, DOPunchPosition on the engine stand-in's objects, and SetEase, SetLoops, SetDelay, OnComplete.
+// DOColor, DOPunchPosition on the engine stand-in's objects, and SetEase, SetLoops, OnComplete.
 using System;
 using UnityEngine;
 using UnityEngine.UI;
@@ -87,16 +87,9 @@ namespace DG.Tweening
         }
 
         // p_loops -1 repeats forever.
-        public static T SetLoops<T>(this T p_tween, int p_loops, LoopType p_loopType = LoopType.Restart) where T : Tween
+        public static T SetLoops<T>(this T p_tween, int p_loops) where T : Tween
         {
             p_tween.loops = p_loops;
-            p_tween.loopType = p_loopType;
-            return p_tween;
-        }
-
-        public static T SetDelay<T>(this T p_tween, float p_delay) where T : Tween
-        {
-            p_tween.delay = p_delay;
             return p_tween;
         }
 

@@ -1,6 +1,6 @@
 // Stand-in for DG.Tweening.Tween, Tweener, Sequence and the DOTween class (DOTween library): tweens that move
 // a value over time on the engine's frame loop (Engine.onFrame, scaled delta time; Engine.onReset drops them).
-// A tween waits its delay, takes its start value the first time it plays, runs its loops and then calls
+// A tween takes its start value the first time it plays, runs its loops and then calls
 // OnComplete and ends. A tween whose target object is destroyed ends without its callback.
 using System;
 using System.Collections.Generic;
@@ -8,13 +8,9 @@ using UnityEngine;
 
 namespace DG.Tweening
 {
-    public enum LoopType { Restart, Yoyo }
-
     public abstract class Tween
     {
-        internal float delay;
         internal int loops = 1;
-        internal LoopType loopType;
         internal Ease ease = Ease.OutQuad;
         internal Action onComplete;
         internal bool inSequence;
@@ -23,8 +19,8 @@ namespace DG.Tweening
 
         public abstract float duration { get; }
 
-        // One pass (delay included); infinite loops count as one pass where a length is needed.
-        internal float fullDuration => delay + duration * Math.Max(loops, 1);
+        // Infinite loops count as one pass where a length is needed.
+        internal float fullDuration => duration * Math.Max(loops, 1);
 
         internal Tween()
         {
@@ -37,11 +33,10 @@ namespace DG.Tweening
 
         internal abstract bool started { get; }
 
-        // Renders the state at p_time from the tween's beginning (delay included).
+        // Renders the state at p_time from the tween's beginning.
         internal void gotoTime(float p_time)
         {
-            float l_t = p_time - delay;
-            if (l_t < 0f) return;
+            float l_t = p_time;
             if (duration <= 0f)
             {
                 render(0f);
@@ -55,7 +50,7 @@ namespace DG.Tweening
                 l_local = duration;
             }
             beginLoop(l_loop);
-            render(loopType == LoopType.Yoyo && l_loop % 2 == 1 ? duration - l_local : l_local);
+            render(l_local);
         }
 
         internal virtual void beginLoop(int p_loop) { }
@@ -88,15 +83,9 @@ namespace DG.Tweening
             m_active = false;
             if (targetAlive)
             {
-                gotoTime(loops >= 0 ? fullDuration : delay + ((int)Math.Max(0f, (m_elapsed - delay) / Math.Max(duration, 1e-6f)) + 1) * duration);
+                gotoTime(loops >= 0 ? fullDuration : ((int)Math.Max(0f, m_elapsed / Math.Max(duration, 1e-6f)) + 1) * duration);
             }
             onComplete?.Invoke();
-        }
-
-        public void Kill(bool p_complete = false)
-        {
-            if (p_complete) Complete();
-            m_active = false;
         }
     }
 
@@ -163,7 +152,7 @@ namespace DG.Tweening
             if (m_loop >= 0)
             {
                 // Finishes the pass that ended between two frames before the next one starts.
-                render(loopType == LoopType.Yoyo && m_loop % 2 == 1 ? 0f : m_duration);
+                render(m_duration);
             }
             m_loop = p_loop;
         }
@@ -175,7 +164,7 @@ namespace DG.Tweening
             for (int l_i = m_entries.Count - 1; l_i >= 0; l_i--)
             {
                 Tween l_tween = m_entries[l_i].Value;
-                if (m_entries[l_i].Key > p_time && l_tween.started) l_tween.gotoTime(l_tween.delay);
+                if (m_entries[l_i].Key > p_time && l_tween.started) l_tween.gotoTime(0f);
             }
             foreach (KeyValuePair<float, Tween> l_entry in m_entries)
             {

@@ -3,7 +3,5 @@ namespace UnityEngine
 {
     public struct Bounds
     {
-        public Vector3 center;
-        public Vector3 size;
     }
 }

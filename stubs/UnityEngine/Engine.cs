@@ -40,7 +40,7 @@ namespace UnityEngine
         internal static readonly HashSet<KeyCode> s_keys = new HashSet<KeyCode>();
         private static readonly List<KeyCode> s_keysQueued = new List<KeyCode>();
         private static readonly Queue<PointerEvent> s_pointerQueue = new Queue<PointerEvent>();
-        internal static bool s_mouseDown, s_mouseUp, s_mouseHeld, s_overUI;
+        internal static bool s_mouseDown, s_mouseUp, s_overUI;
         internal static float s_mouseX, s_mouseY;
         private static bool s_uiReleased;
 
@@ -62,7 +62,7 @@ namespace UnityEngine
             s_objects.Clear(); s_components.Clear(); s_coroutines.Clear(); s_invokes.Clear();
             s_destroys.Clear(); s_operations.Clear(); s_log.Clear(); s_methods.Clear();
             s_keys.Clear(); s_keysQueued.Clear(); s_pointerQueue.Clear();
-            s_mouseDown = s_mouseUp = s_mouseHeld = s_overUI = s_uiReleased = false;
+            s_mouseDown = s_mouseUp = s_overUI = s_uiReleased = false;
             s_mouseX = s_mouseY = 0f;
             s_started = false;
             s_scenes.Clear();
@@ -217,7 +217,6 @@ namespace UnityEngine
             s_mouseY = l_e.y;
             s_mouseDown = l_e.down;
             s_mouseUp = !l_e.down;
-            s_mouseHeld = l_e.down;
             if (l_e.ui == null) return;
             if (l_e.down) { s_overUI = true; EventSystem.Press(l_e.ui); }
             else { s_uiReleased = true; EventSystem.Release(l_e.ui); }

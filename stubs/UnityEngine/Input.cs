@@ -7,7 +7,6 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode p_key) { return Engine.s_keys.Contains(p_key); }
         public static bool GetMouseButtonDown(int p_button) { return p_button == 0 && Engine.s_mouseDown; }
         public static bool GetMouseButtonUp(int p_button) { return p_button == 0 && Engine.s_mouseUp; }
-        public static bool GetMouseButton(int p_button) { return p_button == 0 && Engine.s_mouseHeld; }
         public static Vector3 mousePosition { get { return new Vector3(Engine.s_mouseX, Engine.s_mouseY, 0f); } }
     }
 

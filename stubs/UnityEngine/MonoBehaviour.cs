@@ -124,7 +124,6 @@ namespace UnityEngine
         internal Action m_onDone;
         public bool isDone { get; internal set; }
         public float progress { get { return isDone ? 1f : 0f; } }
-        public bool allowSceneActivation { get; set; } = true;
         public event Action<AsyncOperation> completed;
 
         internal AsyncOperation(Action p_onDone)
@@ -164,7 +163,6 @@ namespace UnityEngine
         public static void LogException(Exception p_exception) { Engine.LogException(p_exception); }
         public static void LogFormat(string p_format, params object[] p_args) { Log(string.Format(p_format, p_args)); }
         public static void LogWarningFormat(string p_format, params object[] p_args) { LogWarning(string.Format(p_format, p_args)); }
-        public static void LogErrorFormat(string p_format, params object[] p_args) { LogError(string.Format(p_format, p_args)); }
 
         private static string Text(object p_message) { return p_message == null ? "Null" : p_message.ToString(); }
     }

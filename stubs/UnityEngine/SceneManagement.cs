@@ -19,7 +19,6 @@ namespace UnityEngine.SceneManagement
 
         public string name { get { return m_data?.name; } }
         public bool isLoaded { get { return m_data != null && m_data.loaded; } }
-        public bool IsValid() { return m_data != null; }
 
         public static bool operator ==(Scene p_a, Scene p_b) { return p_a.m_data == p_b.m_data; }
         public static bool operator !=(Scene p_a, Scene p_b) { return p_a.m_data != p_b.m_data; }
@@ -68,7 +67,6 @@ namespace UnityEngine.SceneManagement
             return new Scene(Engine.s_scenes.Find(p_s => p_s.name == p_name));
         }
 
-        public static Scene GetActiveScene() { return new Scene(Engine.s_activeScene); }
 
         public static bool SetActiveScene(Scene p_scene)
         {

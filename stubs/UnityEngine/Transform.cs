@@ -18,7 +18,6 @@ namespace UnityEngine
 
         public Transform parent { get { return m_parent; } set { SetParent(value); } }
         public Transform root { get { Transform l_t = this; while (l_t.m_parent != null) l_t = l_t.m_parent; return l_t; } }
-        public int childCount { get { return m_children.Count; } }
         public Transform GetChild(int p_index) { return m_children[p_index]; }
         public IEnumerator GetEnumerator() { return new List<Transform>(m_children).GetEnumerator(); }
 
@@ -87,12 +86,6 @@ namespace UnityEngine
                 Vector3 l_p = m_parent.lossyScale;
                 return new Vector3(l_p.x * m_sx, l_p.y * m_sy, l_p.z * m_sz);
             }
-        }
-
-        public Vector3 localEulerAngles
-        {
-            get { return new Vector3(m_ex, m_ey, Angle(m_ez)); }
-            set { m_ex = value.x; m_ey = value.y; m_ez = value.z; }
         }
 
         public Vector3 eulerAngles

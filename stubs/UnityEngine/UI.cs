@@ -26,8 +26,6 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction p_call) { m_listeners.Add(p_call); }
         public void RemoveListener(UnityAction p_call) { m_listeners.Remove(p_call); }
-        public void RemoveAllListeners() { m_listeners.Clear(); }
-        public int GetPersistentEventCount() { return m_persistentCalls.Count; }
 
         /// The persistent calls first, then the listeners added in code.
         public void Invoke()
@@ -61,7 +59,6 @@ namespace UnityEngine.UI
     public class Image : Graphic
     {
         public Sprite sprite;
-        public float fillAmount = 1f;
     }
 
     public class Text : Graphic
