@@ -34,7 +34,7 @@ public class Chaser : Character
         m_reverseFlip = true;
         looking = (transform.localScale.x == 1f) ? Vector2.right : Vector2.left;
         // The grid is sized once from the level; a level of another size needs initialize again.
-        m_nodes = new int[m_map.level.height, m_map.level.width];
+        m_nodes = new int[m_map.level.height + 1, m_map.level.width];
         setRenderOrder(3);
     }
 
@@ -105,7 +105,7 @@ public class Chaser : Character
         int i, j;
         int d = 0;
         Vector2 nextPos = Vector2.zero;
-        for (i = 0; i < height; i++)
+        for (i = 0; i <= height; i++)
         {
             for (j = 0; j < width; j++)
             {
@@ -140,7 +140,7 @@ public class Chaser : Character
                         m_nodes[(int)right.y, (int)right.x] = d + 1;
                     }
                 }
-                if (nextPos.y < height - 1f)
+                if (nextPos.y < height)
                 {
                     Vector2 bottom = new Vector2(nextPos.x, nextPos.y + 1);
                     if (m_nodes[(int)bottom.y, (int)bottom.x] == PATH_WALL && !m_map.isEntity(0, bottom, DOWN_TILE_BLOCK + 0x0005) && !m_map.getEntity(1, bottom))
@@ -206,7 +206,7 @@ public class Chaser : Character
                 min = d;
             }
         }
-        if (position.y < m_map.level.height - 1)
+        if (position.y < m_map.level.height)
         {
             d = m_nodes[(int)position.y + 1, (int)position.x];
             if (d != PATH_WALL && d < min)

@@ -17,7 +17,7 @@ public class Grid{
 		Grid grid = new Grid();
 		
 		grid.sizeX = p_map.level.width;
-		grid.sizeY = p_map.level.height;
+		grid.sizeY = p_map.level.height + 1;
 		grid.nodes = new Node[grid.sizeX, grid.sizeY];
 		
 		for(int i = 0; i < grid.sizeX; i ++)
