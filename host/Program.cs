@@ -128,7 +128,7 @@ public static class Program
     private static string screen()
     {
         StringBuilder l_text = new StringBuilder();
-        foreach (View l_view in UnityEngine.Object.FindObjectsOfType<View>().Where(x => x.gameObject.activeInHierarchy))
+        foreach (View l_view in UnityEngine.Object.FindObjectsOfType<View>().Where(x => x.gameObject.activeInHierarchy && !insideView(x.transform.parent)))
         {
             section(l_text, l_view);
         }

@@ -152,8 +152,20 @@ public static class ConfigServer
     {
         while (true)
         {
-            using (TcpClient l_client = p_listener.AcceptTcpClient())
-            using (NetworkStream l_stream = l_client.GetStream())
+            TcpClient l_client = p_listener.AcceptTcpClient();
+            ThreadPool.QueueUserWorkItem(x => answer(l_client));
+        }
+    }
+
+    /// <summary>
+    /// One request a connection; a client that gives up early costs only its own connection.
+    /// </summary>
+    private static void answer(TcpClient p_client)
+    {
+        try
+        {
+            using (p_client)
+            using (NetworkStream l_stream = p_client.GetStream())
             {
                 StreamReader l_reader = new StreamReader(l_stream, Encoding.ASCII);
                 string l_address = l_reader.ReadLine()?.Split(' ')[1] ?? string.Empty;
@@ -169,6 +181,9 @@ public static class ConfigServer
                 l_stream.Write(l_headBytes, 0, l_headBytes.Length);
                 l_stream.Write(l_body ?? new byte[0], 0, l_body?.Length ?? 0);
             }
+        }
+        catch (IOException)
+        {
         }
     }
 
