@@ -180,7 +180,7 @@ public class GameplayTests
         Assert.False(l_game.player.reloading);
         l_play.swipe(Vector2.right);
         Assert.Equal(1, l_game.vampireKillCount);
-        Assert.Empty(Object.FindObjectsOfType<Walker>().Where(x => x.active));
+        Assert.DoesNotContain(Object.FindObjectsOfType<Walker>(), x => x.active);
     }
 
     [Fact]
