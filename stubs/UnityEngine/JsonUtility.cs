@@ -26,7 +26,7 @@ namespace UnityEngine
                 {
                     bool l_serialized = l_field.IsPublic
                         || Array.Exists(l_field.GetCustomAttributes(true), x => x.GetType().Name.StartsWith("SerializeField"));
-                    if (!l_serialized || l_field.IsNotSerialized || l_field.IsInitOnly) continue;
+                    if (!l_serialized || l_field.IsDefined(typeof(NonSerializedAttribute)) || l_field.IsInitOnly) continue;
                     JsonPropertyInfo l_property = p_info.CreateJsonPropertyInfo(l_field.FieldType, l_field.Name);
                     FieldInfo l_captured = l_field;
                     l_property.Get = x => l_captured.GetValue(x) ?? blank(l_captured.FieldType);
