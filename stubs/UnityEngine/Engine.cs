@@ -199,8 +199,8 @@ namespace UnityEngine
                     l_target = l_go;
             }
             if (l_target == null) return false;
-            s_pointerQueue.Enqueue(new PointerEvent { down = true, x = 360f, y = 640f, ui = l_target });
-            s_pointerQueue.Enqueue(new PointerEvent { down = false, x = 360f, y = 640f, ui = l_target });
+            s_pointerQueue.Enqueue(new PointerEvent { down = true, x = Screen.width / 2f, y = Screen.height / 2f, ui = l_target });
+            s_pointerQueue.Enqueue(new PointerEvent { down = false, x = Screen.width / 2f, y = Screen.height / 2f, ui = l_target });
             return true;
         }
 

@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.JsonUtility (Unity engine): JSON through System.Text.Json with Unity's choice of
-// members: public fields and [SerializeField] private fields, no properties, nothing marked [NonSerialized].
+// Stand-in for UnityEngine.JsonUtility (Unity engine): JSON through System.Text.Json with the fields Unity's
+// serializer takes (Serialization.SerializedFields): public and [SerializeField] ones, no properties.
 using System;
 using System.Reflection;
 using System.Text.Json;
@@ -20,29 +20,14 @@ namespace UnityEngine
         {
             if (p_info.Kind != JsonTypeInfoKind.Object) return;
             p_info.Properties.Clear();
-            for (Type l_type = p_info.Type; l_type != null && l_type != typeof(object); l_type = l_type.BaseType)
+            // As in Unity, a null string, array, list or [Serializable] object is written empty.
+            foreach (FieldInfo l_field in Serialization.SerializedFields(p_info.Type))
             {
-                foreach (FieldInfo l_field in l_type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    bool l_serialized = l_field.IsPublic
-                        || Array.Exists(l_field.GetCustomAttributes(true), x => x.GetType().Name.StartsWith("SerializeField"));
-                    if (!l_serialized || l_field.IsDefined(typeof(NonSerializedAttribute)) || l_field.IsInitOnly) continue;
-                    JsonPropertyInfo l_property = p_info.CreateJsonPropertyInfo(l_field.FieldType, l_field.Name);
-                    FieldInfo l_captured = l_field;
-                    l_property.Get = x => l_captured.GetValue(x) ?? blank(l_captured.FieldType);
-                    l_property.Set = (x, v) => l_captured.SetValue(x, v);
-                    p_info.Properties.Add(l_property);
-                }
+                JsonPropertyInfo l_property = p_info.CreateJsonPropertyInfo(l_field.FieldType, l_field.Name);
+                l_property.Get = x => l_field.GetValue(x) ?? Serialization.Blank(l_field.FieldType);
+                l_property.Set = (x, v) => l_field.SetValue(x, v);
+                p_info.Properties.Add(l_property);
             }
-        }
-
-        // As in Unity, a null string, array or list is written empty.
-        private static object blank(Type p_type)
-        {
-            if (p_type == typeof(string)) return string.Empty;
-            if (p_type.IsArray) return Array.CreateInstance(p_type.GetElementType(), 0);
-            if (p_type.IsGenericType && p_type.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>)) return Activator.CreateInstance(p_type);
-            return null;
         }
 
         public static string ToJson(object p_object)

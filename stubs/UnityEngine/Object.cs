@@ -254,6 +254,17 @@ namespace UnityEngine
             return RuntimeHelpers.GetUninitializedObject(p_type);
         }
 
+        /// What Unity's serializer puts in place of a null: an empty string, array or list, or a new
+        /// [Serializable] object; null for any other type.
+        internal static object Blank(Type p_type)
+        {
+            if (p_type == typeof(string)) return "";
+            if (p_type.IsArray && ElementType(p_type) != null) return Array.CreateInstance(p_type.GetElementType(), 0);
+            if (ElementType(p_type) != null) return Activator.CreateInstance(p_type);
+            if (IsSerializableClass(p_type)) return New(p_type);
+            return null;
+        }
+
         /// As Unity's serializer does: a serialized string, array, list or [Serializable] object is never null.
         internal static void FillNulls(object p_target, int p_depth = 0)
         {
@@ -264,11 +275,8 @@ namespace UnityEngine
                 object l_value = l_f.GetValue(p_target);
                 if (l_value == null)
                 {
-                    if (l_type == typeof(string)) l_value = "";
-                    else if (l_type.IsArray && ElementType(l_type) != null) l_value = Array.CreateInstance(l_type.GetElementType(), 0);
-                    else if (ElementType(l_type) != null) l_value = Activator.CreateInstance(l_type);
-                    else if (IsSerializableClass(l_type)) l_value = New(l_type);
-                    else continue;
+                    l_value = Blank(l_type);
+                    if (l_value == null) continue;
                     l_f.SetValue(p_target, l_value);
                 }
                 if (l_value is IList l_items && !(l_value is Object))
