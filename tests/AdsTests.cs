@@ -27,10 +27,7 @@ public class AdsTests
     {
         byte[] l_png = { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10, 0, 0, 0, 13, (byte)'I', (byte)'H', (byte)'D', (byte)'R',
             0, 0, 0, (byte)p_width, 0, 0, 0, (byte)p_height };
-        lock (ConfigServer.files)
-        {
-            ConfigServer.files[p_key] = l_png;
-        }
+        ConfigServer.serve(p_key, l_png);
     }
 
     /// <summary>

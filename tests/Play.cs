@@ -189,9 +189,14 @@ public static class ConfigServer
 
     public static void serve(string p_key, string p_text)
     {
+        serve(p_key, Encoding.UTF8.GetBytes(p_text));
+    }
+
+    public static void serve(string p_key, byte[] p_body)
+    {
         lock (files)
         {
-            files[p_key] = Encoding.UTF8.GetBytes(p_text);
+            files[p_key] = p_body;
         }
     }
 

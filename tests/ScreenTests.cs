@@ -13,20 +13,17 @@ public class ScreenTests
     /// <summary>
     /// One step right reaches the exit.
     /// </summary>
-    public const string EXIT_LEVEL = @"{ ""level"": { ""name"": ""Exit"", ""width"": 4, ""height"": 3, ""startX"": 1, ""startY"": 1, ""turnFrames"": 0 },
-        ""layers"": { ""tile"": ""5:TiledWallMC,-,ExitMC,5:TiledWallMC"", ""entity"": ""5:-,PlayerMC,6:-"" }, ""conn"": [], ""paths"": [] }";
+    public static readonly string EXIT_LEVEL = GameplayTests.level(new[] { "####", "#PE#", "####" });
 
     /// <summary>
     /// One step right walks into a walker.
     /// </summary>
-    private const string DEATH_LEVEL = @"{ ""level"": { ""name"": ""Death"", ""width"": 5, ""height"": 3, ""startX"": 1, ""startY"": 1, ""turnFrames"": 0 },
-        ""layers"": { ""tile"": ""6:TiledWallMC,2:-,7:TiledWallMC"", ""entity"": ""6:-,PlayerMC,WalkerMC%,7:-"" }, ""conn"": [], ""paths"": [] }";
+    private static readonly string DEATH_LEVEL = GameplayTests.level(new[] { "#####", "#PW##", "#####" });
 
     /// <summary>
     /// A stake kills the walker, then five steps right pass the cross to the exit.
     /// </summary>
-    private const string CROSS_LEVEL = @"{ ""level"": { ""name"": ""Cross"", ""width"": 8, ""height"": 3, ""startX"": 1, ""startY"": 1, ""turnFrames"": 0 },
-        ""layers"": { ""tile"": ""9:TiledWallMC,5:-,ExitMC,9:TiledWallMC"", ""entity"": ""9:-,PlayerMC,-,WalkerMC%,BonusMC,11:-"" }, ""conn"": [], ""paths"": [] }";
+    private static readonly string CROSS_LEVEL = GameplayTests.level(new[] { "########", "#P.W+.E#", "########" });
 
     public ScreenTests()
     {
