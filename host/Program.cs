@@ -99,7 +99,12 @@ public static class Program
                 Engine.Frames(INPUT_FRAMES);
                 break;
             case "key":
-                Engine.KeyDown(Enum.Parse<KeyCode>(l_argument));
+                if (!Enum.TryParse(l_argument, out KeyCode l_key))
+                {
+                    Console.WriteLine("No key named " + l_argument + "; the game reads Escape");
+                    break;
+                }
+                Engine.KeyDown(l_key);
                 Engine.Frames(INPUT_FRAMES);
                 break;
             case "screen":

@@ -16,7 +16,7 @@ public class ApplicationController : MonoBehaviour
     /// An empty scene loaded in place of the Game scene when a level is left for the menus.
     /// </summary>
     public const string MENU_SCENE = "Menu";
-    public const string REMOVE_ADS_PRODUCT = "com.ralnozo.turnundeadmobile.removeads";
+    public const string REMOVE_ADS_PRODUCT = "removeads";
 
     [SerializeField]
     private ViewController m_viewController;

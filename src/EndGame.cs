@@ -31,11 +31,6 @@ public class EndGame : View
         this.m_mainMenuAction += p_mainMenuAction;
     }
 
-    public void removeMainMenuAction(System.Action p_mainMenuAction)
-    {
-        this.m_mainMenuAction -= p_mainMenuAction;
-    }
-
     //----------------------------------------------
     // Private Functions
     //----------------------------------------------

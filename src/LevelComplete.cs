@@ -49,29 +49,14 @@ public class LevelComplete : View
         this.m_nextAction += p_nextAction;
     }
 
-    public void removeNextAction(System.Action p_nextAction)
-    {
-        this.m_nextAction -= p_nextAction;
-    }
-
     public void addReplayAction(System.Action p_replayAction)
     {
         this.m_replayAction += p_replayAction;
     }
 
-    public void removeReplayAction(System.Action p_replayAction)
-    {
-        this.m_replayAction -= p_replayAction;
-    }
-
     public void addQuitAction(System.Action p_quitAction)
     {
         this.m_quitAction += p_quitAction;
-    }
-
-    public void removeQuitAction(System.Action p_quitAction)
-    {
-        this.m_quitAction -= p_quitAction;
     }
 
     //----------------------------------------------

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -118,9 +119,10 @@ public class AdsTests
     [Fact]
     public void promotionPopupShowsTheDueSlotOverTheMainMenuAndItsButtonsWork()
     {
+        string l_ownPackage = "com.ralnozo." + typeof(CrossPromotion).GetField("gameIdentifier", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(new CrossPromotion());
         ConfigServer.serve(PROMO_CONFIG, @"<root><crossPromotion frequency=""2"" start=""0"" reset=""24""/>
             <slot image=""http://img.example/one.png"" url=""http://games.example/one"" packageName=""com.other.one""/>
-            <slot image=""http://img.example/self.png"" url=""http://games.example/self"" packageName=""com.ralnozo.turnundeadmobile""/>
+            <slot image=""http://img.example/self.png"" url=""http://games.example/self"" packageName=""" + l_ownPackage + @"""/>
             <slot image=""http://img.example/two.png"" url=""http://games.example/two"" urlScheme=""two://"" packageName=""com.other.two""/></root>");
         serveImage("one.png", 30, 20);
         serveImage("two.png", 40, 10);

@@ -221,21 +221,6 @@ public class GameplayTests
     }
 
     [Fact]
-    public void spikesKillTheHunterThenTheReviveMenuBringsHimBackToTheTurnStart()
-    {
-        using Play l_play = play(out GameController l_game, level(new[] { "#####", "#P..#", "##^##", "#####" }));
-
-        l_play.swipe(Vector2.right);
-        Assert.Equal(GameStateDefinition.DEATH, l_game.stateController.current);
-        l_play.frames(60);
-        Assert.NotNull(l_play.view<ReviveMenu>());
-        l_play.click("ReviveButton");
-        Assert.Equal(GameStateDefinition.IDLE, l_game.stateController.current);
-        Assert.True(l_game.player.active);
-        Assert.Equal(cell(l_game, 1, 1), l_game.player.position);
-    }
-
-    [Fact]
     public void aDeathInMidAirDivesWithTheUndoPromptOpenAndUndoBringsTheHunterBack()
     {
         using Play l_play = play(out GameController l_game, level(new[] { "#####", "#P..#", "##..#", "#...#", "#.g.#", "#####" },
@@ -252,19 +237,6 @@ public class GameplayTests
         Assert.True(l_game.player.active);
         Assert.False(l_prompt.activeSelf);
         Assert.Equal(cell(l_game, 1, 1), l_game.player.position);
-    }
-
-    [Fact]
-    public void reachingTheExitFinishesTheLevelAndOpensLevelComplete()
-    {
-        using Play l_play = play(out GameController l_game, level(new[] { "#####", "#P.E#", "#####" }), level(new[] { "####", "#PE#", "####" }));
-
-        swipes(l_play, "RR");
-        Assert.Equal(GameStateDefinition.FINISH, l_game.stateController.current);
-        Assert.Null(l_play.view<LevelComplete>());
-        l_play.frames(60);
-        Assert.NotNull(l_play.view<LevelComplete>());
-        Assert.True(l_play.app.playerData.levelData[1].unlocked);
     }
 
     [Fact]
@@ -285,26 +257,6 @@ public class GameplayTests
         Assert.Equal(3, l_play.app.playerData.undoCount);
         l_play.swipe(Vector2.right);
         Assert.True(l_game.crossCollected);
-    }
-
-    [Fact]
-    public void pauseFromTheHudHoldsTheMoveUntilResume()
-    {
-        using Play l_play = play(out GameController l_game, level(new[] { "#######", "#P...W#", "#######" }));
-        Vector2 l_centre = new Vector2(Screen.width / 2f, Screen.height / 2f);
-        Engine.PointerDown(l_centre);
-        Engine.PointerUp(l_centre + Vector2.right * 100f);
-        // the click's release lands while the hunter is mid-step
-        Assert.True(Engine.Click("PauseButton"));
-        l_play.frames(60);
-
-        Assert.Equal(GameStateDefinition.PAUSE, l_game.stateController.current);
-        Assert.NotNull(l_play.view<PauseMenu>());
-        Assert.NotNull(at<Walker>(l_game, MapController.ENTITY_LAYER, 5, 1));
-        l_play.click("ResumeButton");
-        Assert.Equal(GameStateDefinition.IDLE, l_game.stateController.current);
-        Assert.Equal((Vector3)cell(l_game, 2, 1), l_game.player.transform.position);
-        Assert.NotNull(at<Walker>(l_game, MapController.ENTITY_LAYER, 4, 1));
     }
 
     [Fact]

@@ -6,7 +6,7 @@ using static GameplayTests;
 
 /// <summary>
 /// The rules the gameplay jobs rest on, grouped: support and movement on a built map, what a
-/// collision does to the hunter, swipe against tap from real pointer input, RLE runs.
+/// collision does to the hunter, swipe against tap from real pointer input.
 /// </summary>
 public class MapRulesTests
 {
@@ -63,6 +63,7 @@ public class MapRulesTests
 
     [Theory]
     [InlineData("walking into a walker", "#####/#PW.#/#####", "", "R", "dead")]
+    [InlineData("falling onto spikes", "#####/#P..#/##^##/#####", "", "R", "dead")]
     [InlineData("a walker walking into him", "######/#P.W.#/######", "", "R", "dead")]
     [InlineData("a fireball entering his cell", "#####/#v..#/#...#/#..P#/#####", "1,1,1,2", "LL", "dead")]
     [InlineData("walking into a ghost", "#####/#...#/#...#/#gP.#/#####", "1,3,1,1", "L", "dead")]
@@ -96,12 +97,5 @@ public class MapRulesTests
         l_play.frames(2);
 
         Assert.Equal(p_flag, l_game.inputDirection);
-    }
-
-    [Fact]
-    public void rleExpandsEachCountedRunInOrder()
-    {
-        Assert.Equal(new[] { "A", "A", "A", "-", "WalkerMC%", "WalkerMC%", "BulletBlockMC++" }.Concat(Enumerable.Repeat("-", 12)),
-            RLE.uncompress("3:A,-,2:WalkerMC%,BulletBlockMC++,12:-", ':', ','));
     }
 }

@@ -43,7 +43,7 @@ public sealed class Play : IDisposable
         Application.platform = p_platform;
         Application.internetReachability = p_online ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
         Directory.CreateDirectory(l_play.prefsFolder);
-        PlayerPrefs.folder = l_play.prefsFolder;
+        Environment.SetEnvironmentVariable("PLAYERPREFS_DIR", l_play.prefsFolder);
         Engine.Reset();
         Engine.Start();
         l_play.app = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Application")).GetComponent<ApplicationController>();

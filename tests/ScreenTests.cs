@@ -313,11 +313,14 @@ public class ScreenTests
 
         l_play.click("PlayButton");
         l_play.frames(150);
-        l_game = l_play.app.gameController;
-        l_play.click("PauseButton");
+        // the pause lands while the hunter is mid-step: his move waits for Resume
+        Vector2 l_centre = new Vector2(Screen.width / 2f, Screen.height / 2f);
+        Engine.PointerDown(l_centre);
+        Engine.PointerUp(l_centre + Vector2.right * 100f);
+        Assert.True(Engine.Click("PauseButton"));
+        l_play.frames(120);
+        Assert.Null(l_play.view<LevelComplete>());
         l_play.click("ResumeButton");
-        Assert.Equal(GameStateDefinition.IDLE, l_game.stateController.current);
-        l_play.swipe(Vector2.right);
         l_play.frames(120);
         Assert.NotNull(l_play.view<LevelComplete>());
     }

@@ -56,9 +56,9 @@ namespace DG.Tweening
 
         // Shakes the local position along p_punch and back: p_vibrato swings over the tween, shrinking to
         // nothing at the end, the swings the other way scaled by p_elasticity; ends where it started.
-        // Runs linearly.
+        // Runs linearly. Snapping to whole units is not offered: the game never asks for it.
         public static Tweener DOPunchPosition(this Transform p_target, Vector3 p_punch, float p_duration,
-            int p_vibrato = 10, float p_elasticity = 1f, bool p_snapping = false)
+            int p_vibrato, float p_elasticity, bool p_snapping)
         {
             int l_swings = Math.Max(1, p_vibrato);
             Tweener l_tween = new Tweener(p_target, p_duration, () =>
@@ -68,9 +68,7 @@ namespace DG.Tweening
                 {
                     float l_wave = (float)Math.Sin(2.0 * Math.PI * l_swings * r) * (1f - r);
                     if (l_wave < 0f) l_wave *= p_elasticity;
-                    Vector3 l_pos = l_start + p_punch * l_wave;
-                    if (p_snapping) l_pos = new Vector3((float)Math.Round(l_pos.x), (float)Math.Round(l_pos.y), (float)Math.Round(l_pos.z));
-                    p_target.localPosition = l_pos;
+                    p_target.localPosition = l_start + p_punch * l_wave;
                 };
             });
             l_tween.ease = Ease.Linear;

@@ -1,6 +1,6 @@
 // Stand-in for GoogleMobileAds.Api (Google Mobile Ads SDK): InterstitialAd, AdRequest and its Builder. No ad
-// network: LoadAd loads at once and raises OnAdLoaded (unless Application.internetReachability is
-// NotReachable: then it stays unloaded); Show raises OnAdOpening, logs "ads: interstitial shown", raises
+// network: LoadAd loads at once (unless Application.internetReachability is NotReachable: then it
+// stays unloaded); Show raises OnAdOpening, logs "ads: interstitial shown", raises
 // OnAdClosed, and the ad is used up.
 using System;
 using UnityEngine;
@@ -17,22 +17,18 @@ namespace GoogleMobileAds.Api
 
     public class InterstitialAd
     {
-        public event EventHandler<EventArgs> OnAdLoaded;
         public event EventHandler<EventArgs> OnAdOpening;
         public event EventHandler<EventArgs> OnAdClosed;
 
-        private readonly string m_adUnitId;
         private bool m_loaded;
 
         public InterstitialAd(string p_adUnitId)
         {
-            m_adUnitId = p_adUnitId;
         }
 
         public void LoadAd(AdRequest p_request)
         {
             m_loaded = Application.internetReachability != NetworkReachability.NotReachable;
-            if (m_loaded) OnAdLoaded?.Invoke(this, EventArgs.Empty);
         }
 
         public bool IsLoaded() => m_loaded;

@@ -31,8 +31,6 @@ namespace UnityEngine
         [NonSerialized] private float m_time;
         [NonSerialized] private bool m_fresh;   // just played: events at time 0 are still due
 
-        public float speed = 1f;
-
         private void OnEnable()
         {
             m_current = null;
@@ -56,9 +54,9 @@ namespace UnityEngine
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int p_layer)
         {
-            if (m_current == null) return new AnimatorStateInfo(null, 0f, 0f);
+            if (m_current == null) return new AnimatorStateInfo(null, 0f);
             float l_normalized = m_current.length > 0f ? m_time / m_current.length : 1f;
-            return new AnimatorStateInfo(m_current.name, l_normalized, m_current.length);
+            return new AnimatorStateInfo(m_current.name, l_normalized);
         }
 
         internal void Advance(float p_delta)
@@ -67,7 +65,7 @@ namespace UnityEngine
             if (l_clip == null) return;
             float l_from = m_fresh ? -1f : m_time;
             m_fresh = false;
-            float l_to = m_time + p_delta * speed;
+            float l_to = m_time + p_delta;
             if (l_clip.loop && l_clip.length > 0f)
             {
                 // Each pass over the end fires the remaining events and starts the next loop.
@@ -105,13 +103,11 @@ namespace UnityEngine
     {
         private readonly string m_name;
         public float normalizedTime { get; }
-        public float length { get; }
 
-        internal AnimatorStateInfo(string p_name, float p_normalizedTime, float p_length)
+        internal AnimatorStateInfo(string p_name, float p_normalizedTime)
         {
             m_name = p_name;
             normalizedTime = p_normalizedTime;
-            length = p_length;
         }
 
         public bool IsName(string p_name) { return m_name != null && (p_name == m_name || p_name.EndsWith("." + m_name)); }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Bounds (Unity engine): an axis-aligned box by centre and size (only declared by src/).
+// Stand-in for UnityEngine.Bounds (Unity engine): only the type, for a field that src/ declares and never reads.
 namespace UnityEngine
 {
     public struct Bounds

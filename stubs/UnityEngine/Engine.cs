@@ -69,7 +69,7 @@ namespace UnityEngine
             s_activeScene = new SceneData("Main") { loaded = true };
             s_scenes.Add(s_activeScene);
             s_dontDestroyScene = new SceneData("DontDestroyOnLoad") { loaded = true };
-            Time.deltaTime = Time.unscaledDeltaTime = Time.time = Time.unscaledTime = 0f;
+            Time.deltaTime = Time.time = 0f;
             Time.timeScale = 1f;
             Time.frameCount = 0;
             Resources.Clear();
@@ -97,8 +97,6 @@ namespace UnityEngine
         public static void Step()
         {
             Time.frameCount++;
-            Time.unscaledDeltaTime = FRAME_TIME;
-            Time.unscaledTime += FRAME_TIME;
             Time.deltaTime = FRAME_TIME * Time.timeScale;
             Time.time += Time.deltaTime;
             ApplyInput();

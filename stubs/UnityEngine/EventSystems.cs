@@ -13,16 +13,10 @@ namespace UnityEngine.EventSystems
     public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
     public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
 
-    public class BaseEventData
+    /// What a pointer handler is handed; the game's handlers read none of it.
+    public class PointerEventData
     {
-        public BaseEventData(EventSystem p_eventSystem) { }
-    }
-
-    public class PointerEventData : BaseEventData
-    {
-        public Vector2 position;
-        public GameObject pointerPress;
-        public PointerEventData(EventSystem p_eventSystem) : base(p_eventSystem) { }
+        public PointerEventData(EventSystem p_eventSystem) { }
     }
 
     public class EventSystem : MonoBehaviour
@@ -34,7 +28,6 @@ namespace UnityEngine.EventSystems
 
         /// True from the frame a Click presses a UI object to the frame it releases it.
         public bool IsPointerOverGameObject() { return Engine.s_overUI; }
-        public bool IsPointerOverGameObject(int p_pointerId) { return Engine.s_overUI; }
 
         /// Whether rays reach p_go: no CanvasGroup on it or above it lets them through.
         internal static bool Raycastable(GameObject p_go)
@@ -44,14 +37,13 @@ namespace UnityEngine.EventSystems
                 CanvasGroup l_group = l_t.GetComponent<CanvasGroup>();
                 if (l_group == null || !l_group.enabled) continue;
                 if (!l_group.blocksRaycasts) return false;
-                if (l_group.ignoreParentGroups) break;
             }
             return true;
         }
 
         internal static void Press(GameObject p_go)
         {
-            PointerEventData l_data = Data(p_go);
+            PointerEventData l_data = new PointerEventData(current);
             Send<IPointerEnterHandler>(p_go, p_h => p_h.OnPointerEnter(l_data));
             Send<IPointerDownHandler>(p_go, p_h => p_h.OnPointerDown(l_data));
         }
@@ -59,18 +51,13 @@ namespace UnityEngine.EventSystems
         internal static void Release(GameObject p_go)
         {
             if (p_go.m_destroyed || !p_go.activeInHierarchy) return;
-            PointerEventData l_data = Data(p_go);
+            PointerEventData l_data = new PointerEventData(current);
             Send<IPointerUpHandler>(p_go, p_h => p_h.OnPointerUp(l_data));
             Button l_button = null;
             for (Transform l_t = p_go.transform; l_t != null && l_button == null; l_t = l_t.m_parent) l_button = l_t.GetComponent<Button>();
             if (l_button != null && l_button.isActiveAndEnabled && l_button.IsInteractable() && !p_go.m_destroyed && p_go.activeInHierarchy)
                 Engine.Run(l_button.onClick.Invoke);
             Send<IPointerExitHandler>(p_go, p_h => p_h.OnPointerExit(l_data));
-        }
-
-        private static PointerEventData Data(GameObject p_go)
-        {
-            return new PointerEventData(current) { position = new Vector2(Engine.s_mouseX, Engine.s_mouseY), pointerPress = p_go };
         }
 
         private static void Send<T>(GameObject p_go, Action<T> p_call) where T : class

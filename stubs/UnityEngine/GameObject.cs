@@ -41,8 +41,6 @@ namespace UnityEngine
             get { return m_activeSelf && (m_transform.m_parent == null || m_transform.m_parent.gameObject.activeInHierarchy); }
         }
 
-        public Scene scene { get { return new Scene(m_transform.root.gameObject.m_scene); } }
-
         public void SetActive(bool p_value)
         {
             if (p_value == m_activeSelf) return;
@@ -120,7 +118,6 @@ namespace UnityEngine
         public override string name { get { return m_gameObject.name; } set { m_gameObject.name = value; } }
 
         public T GetComponent<T>() { return m_gameObject.GetComponent<T>(); }
-        public Component GetComponent(Type p_type) { return m_gameObject.GetComponent(p_type); }
         public T[] GetComponents<T>() { return m_gameObject.GetComponents<T>(); }
         public T GetComponentInChildren<T>(bool p_includeInactive = false) { return m_gameObject.GetComponentInChildren<T>(p_includeInactive); }
         public T[] GetComponentsInChildren<T>(bool p_includeInactive = false) { return m_gameObject.GetComponentsInChildren<T>(p_includeInactive); }

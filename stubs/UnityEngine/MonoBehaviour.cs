@@ -22,17 +22,6 @@ namespace UnityEngine
             return l_co;
         }
 
-        public void StopCoroutine(Coroutine p_routine)
-        {
-            if (p_routine != null && p_routine.m_owner == this) p_routine.m_done = true;
-        }
-
-        public void StopCoroutine(IEnumerator p_routine)
-        {
-            foreach (Coroutine l_co in Engine.s_coroutines)
-                if (l_co.m_owner == this && l_co.m_routine == p_routine) l_co.m_done = true;
-        }
-
         public void StopAllCoroutines()
         {
             foreach (Coroutine l_co in Engine.s_coroutines)
@@ -44,10 +33,6 @@ namespace UnityEngine
         {
             Engine.s_invokes.Add(new Engine.InvokeCall { owner = this, method = p_methodName, time = Time.time + p_time });
         }
-
-        public void CancelInvoke() { Engine.s_invokes.RemoveAll(p_i => p_i.owner == this); }
-
-        public void CancelInvoke(string p_methodName) { Engine.s_invokes.RemoveAll(p_i => p_i.owner == this && p_i.method == p_methodName); }
     }
 
     public class YieldInstruction { }
@@ -63,7 +48,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour m_owner;
-        internal readonly IEnumerator m_routine;
         private readonly System.Collections.Generic.Stack<IEnumerator> m_stack = new System.Collections.Generic.Stack<IEnumerator>();
         internal bool m_done;
         private object m_wait;
@@ -73,7 +57,6 @@ namespace UnityEngine
         internal Coroutine(MonoBehaviour p_owner, IEnumerator p_routine)
         {
             m_owner = p_owner;
-            m_routine = p_routine;
             m_stack.Push(p_routine);
         }
 
@@ -123,8 +106,6 @@ namespace UnityEngine
         internal int m_frame;
         internal Action m_onDone;
         public bool isDone { get; internal set; }
-        public float progress { get { return isDone ? 1f : 0f; } }
-        public event Action<AsyncOperation> completed;
 
         internal AsyncOperation(Action p_onDone)
         {
@@ -137,16 +118,13 @@ namespace UnityEngine
         {
             isDone = true;
             m_onDone?.Invoke();
-            completed?.Invoke(this);
         }
     }
 
     public static class Time
     {
         public static float deltaTime { get; internal set; }
-        public static float unscaledDeltaTime { get; internal set; }
         public static float time { get; internal set; }
-        public static float unscaledTime { get; internal set; }
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; internal set; }
     }
@@ -155,12 +133,8 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object p_message) { Engine.Log(Text(p_message)); }
-        public static void Log(object p_message, Object p_context) { Log(p_message); }
         public static void LogWarning(object p_message) { Engine.Log("Warning: " + Text(p_message)); }
-        public static void LogWarning(object p_message, Object p_context) { LogWarning(p_message); }
         public static void LogError(object p_message) { Engine.Log("Error: " + Text(p_message)); }
-        public static void LogError(object p_message, Object p_context) { LogError(p_message); }
-        public static void LogException(Exception p_exception) { Engine.LogException(p_exception); }
         public static void LogFormat(string p_format, params object[] p_args) { Log(string.Format(p_format, p_args)); }
         public static void LogWarningFormat(string p_format, params object[] p_args) { LogWarning(string.Format(p_format, p_args)); }
 

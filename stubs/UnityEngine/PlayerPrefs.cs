@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine.PlayerPrefs (Unity engine): ints and strings by key, kept in
-// <folder>/playerprefs.json. folder defaults to the PLAYERPREFS_DIR environment variable, else
-// <LocalApplicationData>/unity-standin-prefs; setting it (or Engine.Reset) reloads from the file.
-// Every change is written at once, so Save has nothing left to do.
+// <folder>/playerprefs.json, the folder the PLAYERPREFS_DIR environment variable names, else
+// <LocalApplicationData>/unity-standin-prefs; Engine.Reset reloads from the file. Every change is
+// written at once, so Save has nothing left to do.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -17,7 +17,6 @@ namespace UnityEngine
             public Dictionary<string, string> strings { get; set; } = new Dictionary<string, string>();
         }
 
-        private static string s_folder;
         private static Store s_store;
 
         static PlayerPrefs()
@@ -25,25 +24,13 @@ namespace UnityEngine
             Engine.onReset += () => s_store = null;
         }
 
-        public static string folder
+        private static string folder
         {
             get
             {
-                if (s_folder == null)
-                {
-                    string l_env = Environment.GetEnvironmentVariable("PLAYERPREFS_DIR");
-                    s_folder = !string.IsNullOrEmpty(l_env) ? l_env
-                        : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "unity-standin-prefs");
-                }
-                return s_folder;
-            }
-            set
-            {
-                if (value != s_folder)
-                {
-                    s_folder = value;
-                    s_store = null;
-                }
+                string l_env = Environment.GetEnvironmentVariable("PLAYERPREFS_DIR");
+                return !string.IsNullOrEmpty(l_env) ? l_env
+                    : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "unity-standin-prefs");
             }
         }
 

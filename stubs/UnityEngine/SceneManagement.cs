@@ -10,38 +10,24 @@ namespace UnityEngine.SceneManagement
         public SceneData(string p_name) { name = p_name; }
     }
 
-    public enum LoadSceneMode { Single, Additive }
+    public enum LoadSceneMode { Additive }
 
     public struct Scene
     {
         internal readonly SceneData m_data;
         internal Scene(SceneData p_data) { m_data = p_data; }
 
-        public string name { get { return m_data?.name; } }
         public bool isLoaded { get { return m_data != null && m_data.loaded; } }
-
-        public static bool operator ==(Scene p_a, Scene p_b) { return p_a.m_data == p_b.m_data; }
-        public static bool operator !=(Scene p_a, Scene p_b) { return p_a.m_data != p_b.m_data; }
-        public override bool Equals(object p_other) { return p_other is Scene l_s && l_s == this; }
-        public override int GetHashCode() { return m_data == null ? 0 : m_data.GetHashCode(); }
     }
 
     public static class SceneManager
     {
-        public static AsyncOperation LoadSceneAsync(string p_name, LoadSceneMode p_mode = LoadSceneMode.Single)
+        /// Loads the scene beside the others; it becomes active only when set so.
+        public static AsyncOperation LoadSceneAsync(string p_name, LoadSceneMode p_mode)
         {
             SceneData l_scene = new SceneData(p_name);
             Engine.s_scenes.Add(l_scene);
-            return new AsyncOperation(() =>
-            {
-                l_scene.loaded = true;
-                if (p_mode == LoadSceneMode.Single)
-                {
-                    foreach (SceneData l_other in Engine.s_scenes.ToArray())
-                        if (l_other != l_scene) Unload(l_other);
-                    Engine.s_activeScene = l_scene;
-                }
-            });
+            return new AsyncOperation(() => l_scene.loaded = true);
         }
 
         public static AsyncOperation UnloadSceneAsync(string p_name)
@@ -66,7 +52,6 @@ namespace UnityEngine.SceneManagement
         {
             return new Scene(Engine.s_scenes.Find(p_s => p_s.name == p_name));
         }
-
 
         public static bool SetActiveScene(Scene p_scene)
         {

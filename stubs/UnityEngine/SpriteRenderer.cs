@@ -1,9 +1,9 @@
 // Stand-in for UnityEngine.SpriteRenderer (Unity engine): holds the sprite and how it would be drawn.
 namespace UnityEngine
 {
-    public enum SpriteDrawMode { Simple, Sliced, Tiled }
+    public enum SpriteDrawMode { Simple }
 
-    public enum SpriteMaskInteraction { None, VisibleInsideMask, VisibleOutsideMask }
+    public enum SpriteMaskInteraction { None, VisibleOutsideMask = 2 }
 
     public class SpriteRenderer : Renderer
     {

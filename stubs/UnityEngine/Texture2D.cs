@@ -2,7 +2,7 @@
 // is 64 x 64, the game's pixels per unit).
 namespace UnityEngine
 {
-    public enum FilterMode { Point, Bilinear, Trilinear }
+    public enum FilterMode { Point }
 
     public class Texture2D : Object
     {
@@ -10,7 +10,7 @@ namespace UnityEngine
 
         public int width { get; private set; }
         public int height { get; private set; }
-        public FilterMode filterMode = FilterMode.Bilinear;
+        public FilterMode filterMode;
 
         public Texture2D(string p_name) : this(p_name, BLANK_SIZE, BLANK_SIZE) { }
 

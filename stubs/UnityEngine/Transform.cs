@@ -1,12 +1,11 @@
 // Stand-in for UnityEngine.Transform and RectTransform (Unity engine): parent and children, local
 // position / scale / euler angles, and world values through the parents as 2D affine transforms
 // (a -1 scale mirrors the children, z rotation turns them).
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Transform m_parent;
         internal readonly List<Transform> m_children = new List<Transform>();
@@ -19,7 +18,6 @@ namespace UnityEngine
         public Transform parent { get { return m_parent; } set { SetParent(value); } }
         public Transform root { get { Transform l_t = this; while (l_t.m_parent != null) l_t = l_t.m_parent; return l_t; } }
         public Transform GetChild(int p_index) { return m_children[p_index]; }
-        public IEnumerator GetEnumerator() { return new List<Transform>(m_children).GetEnumerator(); }
 
         /// A descendant by a path of child names separated by '/'; inactive children count.
         public Transform Find(string p_path)
@@ -136,7 +134,7 @@ namespace UnityEngine
                 l_p[0] * l_local[4] + l_p[2] * l_local[5] + l_p[4], l_p[1] * l_local[4] + l_p[3] * l_local[5] + l_p[5] };
         }
 
-        internal virtual void CopyTo(Transform p_target)
+        internal void CopyTo(Transform p_target)
         {
             p_target.m_px = m_px; p_target.m_py = m_py; p_target.m_pz = m_pz;
             p_target.m_sx = m_sx; p_target.m_sy = m_sy; p_target.m_sz = m_sz;
@@ -144,7 +142,7 @@ namespace UnityEngine
         }
     }
 
-    /// A UI node: the anchored position is the local position; the size is only held.
+    /// A UI node: the anchored position is the local position.
     public class RectTransform : Transform
     {
         internal RectTransform() { }
@@ -153,14 +151,6 @@ namespace UnityEngine
         {
             get { return new Vector2(m_px, m_py); }
             set { m_px = value.x; m_py = value.y; }
-        }
-
-        public Vector2 sizeDelta { get; set; }
-
-        internal override void CopyTo(Transform p_target)
-        {
-            base.CopyTo(p_target);
-            if (p_target is RectTransform l_rect) l_rect.sizeDelta = sizeDelta;
         }
     }
 }

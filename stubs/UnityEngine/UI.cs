@@ -70,7 +70,7 @@ namespace UnityEngine.UI
     {
         public bool interactable = true;
 
-        /// Its own flag and those of the CanvasGroups above it (up to one that ignores its parents).
+        /// Its own flag and those of the CanvasGroups above it.
         public bool IsInteractable()
         {
             if (!interactable) return false;
@@ -79,7 +79,6 @@ namespace UnityEngine.UI
                 CanvasGroup l_group = l_t.GetComponent<CanvasGroup>();
                 if (l_group == null || !l_group.enabled) continue;
                 if (!l_group.interactable) return false;
-                if (l_group.ignoreParentGroups) break;
             }
             return true;
         }
@@ -98,6 +97,5 @@ namespace UnityEngine
         public float alpha = 1f;
         public bool interactable = true;
         public bool blocksRaycasts = true;
-        public bool ignoreParentGroups;
     }
 }
