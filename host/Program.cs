@@ -69,9 +69,10 @@ public static class Program
             case "click":
                 if (!Engine.Click(l_argument))
                 {
-                    Console.WriteLine("No active button or UI object named " + l_argument);
+                    Console.WriteLine("No active, uncovered button or UI object named " + l_argument);
+                    break;
                 }
-                Engine.Frames(INPUT_FRAMES);
+                Engine.Frames(2 + INPUT_FRAMES);
                 break;
             case "swipe":
                 Vector2 l_direction = l_argument switch

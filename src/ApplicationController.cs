@@ -113,8 +113,7 @@ public class ApplicationController : MonoBehaviour
         m_playerData.headWalkStepCount += m_gameController.walkOnHeadCount;
         savePlayerData();
 
-        // The ad is requested before the display check of the same ended game.
-        AdsManager.instance.LoadAdIfNeeded();
+        // The ad was requested when the level loaded, so it has had the level's time to load.
         AdsManager.instance.DisplayAdsIfNeeded();
 
         if (l_lastLevel)
@@ -260,8 +259,13 @@ public class ApplicationController : MonoBehaviour
         AudioManager.Instance.setMusicVolume(1);
     }
 
+    /// <summary>
+    /// An ad due at this level's end is requested now, with the same ended-game count its display
+    /// check will read.
+    /// </summary>
     private void onLevelLoaded()
     {
+        AdsManager.instance.LoadAdIfNeeded();
         m_gameController = Instantiate(Resources.Load<GameController>("Game"));
         GameHud l_hud = m_viewController.open(ViewDefinition.GAME_HUD) as GameHud;
         m_gameController.initialize(this, l_hud);

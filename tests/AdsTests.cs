@@ -132,10 +132,12 @@ public class AdsTests
         Assert.Equal(30, promoImage(l_first).sprite.texture.width);
         Assert.Equal(1f, l_first.app.viewController.promoPopup.alpha);
         Assert.False(l_first.logged(AudioManager.MENU_MUSIC));
+        Assert.False(Engine.Click("PlayButton"));
         l_first.click("PromoCloseButton");
         l_first.frames(30);
         Assert.True(l_first.logged(AudioManager.MENU_MUSIC));
         Assert.False(promoImage(l_first).enabled || Engine.Click("PromoImage"));
+        l_first.click("PlayButton");
 
         using Play l_second = Play.start(p_prefsFolder: l_first.prefsFolder);
         Assert.False(promoImage(l_second).enabled);

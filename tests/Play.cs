@@ -83,8 +83,8 @@ public sealed class Play : IDisposable
 
     public void click(string p_name)
     {
-        Assert.True(Engine.Click(p_name), "no active UI object " + p_name);
-        frames(INPUT_FRAMES);
+        Assert.True(Engine.Click(p_name), "no active, uncovered UI object " + p_name);
+        frames(2 + INPUT_FRAMES);
     }
 
     public void swipe(Vector2 p_direction)

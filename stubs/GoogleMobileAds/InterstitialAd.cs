@@ -1,7 +1,7 @@
 // Stand-in for GoogleMobileAds.Api (Google Mobile Ads SDK): InterstitialAd, AdRequest and its Builder. No ad
-// network: LoadAd loads at once (unless Application.internetReachability is NotReachable: then it
-// stays unloaded); Show raises OnAdOpening, logs "ads: interstitial shown", raises
-// OnAdClosed, and the ad is used up.
+// network: an ad requested with LoadAd is loaded from the next frame on, as a network answer comes later
+// (with Application.internetReachability NotReachable it stays unloaded); Show raises OnAdOpening, logs
+// "ads: interstitial shown", raises OnAdClosed, and the ad is used up.
 using System;
 using UnityEngine;
 
@@ -20,7 +20,8 @@ namespace GoogleMobileAds.Api
         public event EventHandler<EventArgs> OnAdOpening;
         public event EventHandler<EventArgs> OnAdClosed;
 
-        private bool m_loaded;
+        // The frame of the request; -1 while none is pending or loaded.
+        private int m_requestFrame = -1;
 
         public InterstitialAd(string p_adUnitId)
         {
@@ -28,15 +29,15 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest p_request)
         {
-            m_loaded = Application.internetReachability != NetworkReachability.NotReachable;
+            m_requestFrame = Application.internetReachability != NetworkReachability.NotReachable ? Time.frameCount : -1;
         }
 
-        public bool IsLoaded() => m_loaded;
+        public bool IsLoaded() => m_requestFrame >= 0 && Time.frameCount > m_requestFrame;
 
         public void Show()
         {
-            if (!m_loaded) return;
-            m_loaded = false;
+            if (!IsLoaded()) return;
+            m_requestFrame = -1;
             OnAdOpening?.Invoke(this, EventArgs.Empty);
             Engine.Log("ads: interstitial shown");
             OnAdClosed?.Invoke(this, EventArgs.Empty);

@@ -185,15 +185,15 @@ namespace UnityEngine
         public static void PointerUp(Vector2 p_screen) { s_pointerQueue.Enqueue(new PointerEvent { down = false, x = p_screen.x, y = p_screen.y }); }
 
         /// Press on the next Step, release on the one after, on the active UI object (a GameObject with
-        /// a RectTransform, not under a CanvasGroup that lets rays through) of that name, the newest
-        /// when several have it; false if none.
+        /// a RectTransform, not under a CanvasGroup that lets rays through, not covered by a shown one)
+        /// of that name, the newest when several have it; false if none.
         public static bool Click(string p_name)
         {
             GameObject l_target = null;
             for (int l_i = s_objects.Count - 1; l_i >= 0 && l_target == null; l_i--)
             {
                 GameObject l_go = s_objects[l_i];
-                if (!l_go.m_destroyed && l_go.name == p_name && l_go.transform is RectTransform && l_go.activeInHierarchy && EventSystem.Raycastable(l_go))
+                if (!l_go.m_destroyed && l_go.name == p_name && l_go.transform is RectTransform && l_go.activeInHierarchy && EventSystem.Raycastable(l_go) && !EventSystem.Covered(l_go))
                     l_target = l_go;
             }
             if (l_target == null) return false;

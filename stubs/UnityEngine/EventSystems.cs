@@ -1,8 +1,10 @@
 // Stand-in for UnityEngine.EventSystems (Unity engine UI): the live EventSystem, the pointer handler
 // interfaces, and the dispatch of Engine.Click: press -> OnPointerEnter, OnPointerDown; release ->
 // OnPointerUp, Button.onClick (when interactable), OnPointerExit. Each event goes to the handlers on
-// the clicked object, or on its nearest ancestor that has one.
+// the clicked object, or on its nearest ancestor that has one. Nothing has a size: every UI object
+// is taken to fill the screen, so a shown CanvasGroup drawn over another object covers it.
 using System;
+using System.Collections.Generic;
 using UnityEngine.UI;
 
 namespace UnityEngine.EventSystems
@@ -39,6 +41,45 @@ namespace UnityEngine.EventSystems
                 if (!l_group.blocksRaycasts) return false;
             }
             return true;
+        }
+
+        /// Whether rays stop before p_go: a CanvasGroup that is shown (alpha above 0 with its
+        /// parents' groups), blocks rays, and is drawn after p_go, outside p_go's own branch.
+        internal static bool Covered(GameObject p_go)
+        {
+            List<int> l_order = DrawOrder(p_go.transform);
+            foreach (CanvasGroup l_group in Object.FindObjectsOfType<CanvasGroup>())
+            {
+                Transform l_t = l_group.transform;
+                if (!l_group.enabled || Within(p_go.transform, l_t) || Within(l_t, p_go.transform) || !Raycastable(l_group.gameObject)) continue;
+                float l_alpha = 1f;
+                for (Transform l_up = l_t; l_up != null; l_up = l_up.m_parent)
+                {
+                    CanvasGroup l_upGroup = l_up.GetComponent<CanvasGroup>();
+                    if (l_upGroup != null && l_upGroup.enabled) l_alpha *= l_upGroup.alpha;
+                }
+                List<int> l_groupOrder = DrawOrder(l_t);
+                int l_i = 0;
+                while (l_groupOrder[l_i] == l_order[l_i]) l_i++;
+                if (l_alpha > 0f && l_groupOrder[l_i] > l_order[l_i]) return true;
+            }
+            return false;
+        }
+
+        private static bool Within(Transform p_inner, Transform p_outer)
+        {
+            for (Transform l_t = p_inner; l_t != null; l_t = l_t.m_parent)
+                if (l_t == p_outer) return true;
+            return false;
+        }
+
+        /// Depth-first draw order: the root's place among the live objects, then each sibling index down to p_t.
+        private static List<int> DrawOrder(Transform p_t)
+        {
+            List<int> l_order = new List<int>();
+            for (; p_t.m_parent != null; p_t = p_t.m_parent) l_order.Insert(0, p_t.m_parent.m_children.IndexOf(p_t));
+            l_order.Insert(0, Engine.s_objects.IndexOf(p_t.gameObject));
+            return l_order;
         }
 
         internal static void Press(GameObject p_go)
