@@ -176,11 +176,16 @@ public static class Program
                 p_text.AppendLine("  text " + l_label.name + ": " + l_label.text);
             }
         }
+        foreach (Image l_image in p_root.GetComponentsInChildren<Image>().Where(x => x.enabled && x.sprite != null && x.GetComponent<Button>() == null))
+        {
+            p_text.AppendLine("  image " + l_image.name + ": " + l_image.sprite.name);
+        }
     }
 
     /// <summary>
-    /// One letter a cell, from the highest layer that holds a live entity there; the legend names
-    /// each letter's class.
+    /// One letter a cell: what the highest of MapController's layers holds there, else the live
+    /// entity of the highest layer that stands there outside them (the cross); the legend names each
+    /// letter's class. Then each sign's hint while it shows.
     /// </summary>
     private static string map(MapController p_map)
     {
@@ -202,7 +207,12 @@ public static class Program
         {
             for (int l_x = 0; l_x < p_map.level.width; l_x++)
             {
-                if (l_cells.TryGetValue(new Vector2(l_x, l_y), out Entity l_entity))
+                Entity l_entity = null;
+                for (int l_layer = MapController.ENEMY_MISSILE_LAYER; l_layer >= 0 && l_entity == null; l_layer--)
+                {
+                    l_entity = p_map.getEntity(l_layer, new Vector2(l_x, l_y));
+                }
+                if (l_entity != null || l_cells.TryGetValue(new Vector2(l_x, l_y), out l_entity))
                 {
                     l_shown.Add(l_entity.GetType().Name);
                     l_text.Append(letter(l_entity));
@@ -215,6 +225,13 @@ public static class Program
             l_text.Append('\n');
         }
         l_text.AppendLine("legend: " + string.Join(", ", s_letters.Where(x => l_shown.Contains(x.Key)).Select(x => x.Value + " " + x.Key)));
+        foreach (Sign l_sign in UnityEngine.Object.FindObjectsOfType<Sign>())
+        {
+            foreach (SpriteAnimation l_hint in l_sign.GetComponentsInChildren<SpriteAnimation>().Where(x => x != l_sign.getAnimator()))
+            {
+                l_text.AppendLine("hint over the sign at " + l_sign.position + ": " + l_hint.currentAnimationName);
+            }
+        }
         return l_text.ToString();
     }
 

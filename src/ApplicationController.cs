@@ -303,9 +303,12 @@ public class ApplicationController : MonoBehaviour
         m_sceneController.loadScene(MENU_SCENE, onMenuUnloaded, openLevelSelection);
     }
 
+    /// <summary>
+    /// Play goes on at once, so the pause menu leaves with its pop-out rather than the wait of close.
+    /// </summary>
     private void resumeLevel()
     {
-        m_viewController.close(ViewDefinition.PAUSE_MENU);
+        m_viewController.closeImmediate(ViewDefinition.PAUSE_MENU);
         m_gameController.resume();
     }
 

@@ -116,6 +116,9 @@ public class GameplayTests
         Assert.True(l_play.logged("Skull/Shoot"));
         l_play.tap();
         Assert.Null(at<Portcullis>(l_game, MapController.PHYSICS_LAYER, 8, 3));
+        // frames later, each wall still shows the sprite its neighbours gave it
+        Assert.Equal(("wall_top", "wall_bottom"), (at<TiledWall>(l_game, MapController.PHYSICS_LAYER, 0, 0).GetComponentInChildren<SpriteRenderer>().sprite.name,
+            at<TiledWall>(l_game, MapController.PHYSICS_LAYER, 0, 5).GetComponentInChildren<SpriteRenderer>().sprite.name));
     }
 
     [Fact]
@@ -302,13 +305,14 @@ public class GameplayTests
     [Fact]
     public void everyShippedLevelIsPlayedToItsEndWithItsSolution()
     {
-        string[] l_solutions = { "TRRRRRRRRRUUURR", "RRRURRRRRR", "LRRRRTRR", "TRRRRRRRTRRRRRRTRRRRR", "RRRRRRRUUULLLLLUDUDLLL", "RRRRUDLLLL" };
+        string[] l_solutions = { "TRRRRRRRRRUUURR", "RRRURRRRRR", "LRRRRTRR", "TRRRRRTRRRTRRRRR", "RRRRRRRUUULLLLLUDUDLLL", "RRRRUDLLLL" };
         using Play l_play = Play.start();
         HashSet<System.Type> l_seen = new HashSet<System.Type>();
         Assert.Equal(l_solutions.Length, l_play.app.levelData.getCount());
         GameController l_game = l_play.playLevel();
         for (int l_level = 0; l_level < l_solutions.Length; l_level++)
         {
+            Assert.True(l_game.map.level.width <= l_game.cam.orthographicSize * 2f * l_game.cam.aspect, l_game.map.level.name + " is wider than the camera's view");
             foreach (char l_move in l_solutions[l_level])
             {
                 l_seen.UnionWith(Object.FindObjectsOfType<Entity>().Select(x => x.GetType()));

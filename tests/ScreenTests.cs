@@ -321,6 +321,7 @@ public class ScreenTests
         l_play.frames(120);
         Assert.Null(l_play.view<LevelComplete>());
         l_play.click("ResumeButton");
+        Assert.Null(l_play.view<PauseMenu>());
         l_play.frames(120);
         Assert.NotNull(l_play.view<LevelComplete>());
     }
