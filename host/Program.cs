@@ -207,12 +207,13 @@ public static class Program
         {
             for (int l_x = 0; l_x < p_map.level.width; l_x++)
             {
+                Vector2 l_cell = new Vector2(l_x, l_y);
                 Entity l_entity = null;
                 for (int l_layer = MapController.ENEMY_MISSILE_LAYER; l_layer >= 0 && l_entity == null; l_layer--)
                 {
-                    l_entity = p_map.getEntity(l_layer, new Vector2(l_x, l_y));
+                    l_entity = p_map.getEntity(l_layer, l_cell);
                 }
-                if (l_entity != null || l_cells.TryGetValue(new Vector2(l_x, l_y), out l_entity))
+                if (l_entity != null || l_cells.TryGetValue(l_cell, out l_entity))
                 {
                     l_shown.Add(l_entity.GetType().Name);
                     l_text.Append(letter(l_entity));

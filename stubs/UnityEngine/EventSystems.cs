@@ -58,10 +58,11 @@ namespace UnityEngine.EventSystems
                     CanvasGroup l_upGroup = l_up.GetComponent<CanvasGroup>();
                     if (l_upGroup != null && l_upGroup.enabled) l_alpha *= l_upGroup.alpha;
                 }
+                if (l_alpha <= 0f) continue;
                 List<int> l_groupOrder = DrawOrder(l_t);
                 int l_i = 0;
                 while (l_groupOrder[l_i] == l_order[l_i]) l_i++;
-                if (l_alpha > 0f && l_groupOrder[l_i] > l_order[l_i]) return true;
+                if (l_groupOrder[l_i] > l_order[l_i]) return true;
             }
             return false;
         }
