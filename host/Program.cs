@@ -183,16 +183,17 @@ public static class Program
     }
 
     /// <summary>
-    /// One letter a cell: what the highest of MapController's layers holds there, else the live
-    /// entity of the highest layer that stands there outside them (the cross); the legend names each
-    /// letter's class. Then each sign's hint while it shows.
+    /// One letter a cell: what the highest of MapController's layers holds there, unless a live
+    /// entity of a higher layer stands there outside them (a ghost in a wall, the cross on an empty
+    /// cell), as the game draws it on top; the legend names each letter's class. Then each sign's
+    /// hint while it shows.
     /// </summary>
     private static string map(MapController p_map)
     {
         Dictionary<Vector2, Entity> l_cells = new Dictionary<Vector2, Entity>();
         foreach (Entity l_entity in UnityEngine.Object.FindObjectsOfType<Entity>())
         {
-            if (!l_entity.active || l_entity.erased)
+            if (!l_entity.active || l_entity.erased || p_map.getEntity(l_entity.layer, l_entity.position) == l_entity)
             {
                 continue;
             }
@@ -213,7 +214,11 @@ public static class Program
                 {
                     l_entity = p_map.getEntity(l_layer, l_cell);
                 }
-                if (l_entity != null || l_cells.TryGetValue(l_cell, out l_entity))
+                if (l_cells.TryGetValue(l_cell, out Entity l_loose) && (l_entity == null || l_loose.layer > l_entity.layer))
+                {
+                    l_entity = l_loose;
+                }
+                if (l_entity != null)
                 {
                     l_shown.Add(l_entity.GetType().Name);
                     l_text.Append(letter(l_entity));
