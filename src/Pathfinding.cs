@@ -30,7 +30,7 @@ public class Pathfinding : MonoBehaviour {
 			{
 				if(openSet[i].fCost < node.fCost || openSet[i].fCost == node.fCost)
 				{
-					if(openSet[i].hCost < node.hCost)	
+					if(openSet[i].fCost < node.fCost || openSet[i].hCost < node.hCost)
 						node = openSet[i];
 				}
 			}
@@ -49,7 +49,7 @@ public class Pathfinding : MonoBehaviour {
 				if(!neighbour.walkable || closedSet.Contains(neighbour))
 					continue;
 					
-				int newCostToNeighbour = GetDistance(node, neighbour);
+				int newCostToNeighbour = node.gCost + GetDistance(node, neighbour);
 				if(newCostToNeighbour < neighbour.gCost || !openSet.Contains(neighbour))
 				{
 					neighbour.gCost = newCostToNeighbour;

@@ -43,10 +43,11 @@ public class PlayerMoveState : GameState
 
 				m_map.secondMove.Clear();
 
-				m_map.enemyEntities.OrderBy(x => x.falling ? 0 : 1);
+				m_map.enemyEntities = m_map.enemyEntities.OrderBy(x => x.falling ? 1 : 0).ToList();
 
-				// Enemies are planned last to first; double movers that aren't falling get a
-				// second plan after every enemy's first one.
+				// Enemies are planned last to first, so the falling ones, sorted to the end, land
+				// first; double movers that aren't falling get a second plan after every enemy's
+				// first one.
 				for (int i = m_map.enemyEntities.Count - 1; i > -1; i--) {
 					Entity entity = m_map.enemyEntities[i];
 					if (entity.active) {

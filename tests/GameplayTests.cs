@@ -300,6 +300,11 @@ public class GameplayTests
         Assert.Equal(cell(l_game, 4, 0), l_path.Last());
         Assert.All(l_path.Zip(l_path.Skip(1)), x => Assert.Equal(1f, Vector2.Distance(x.First, x.Second)));
         Assert.All(l_path, x => Assert.Null(l_game.map.getEntity(MapController.PHYSICS_LAYER, x)));
+
+        // the cell beside him is one step away, not a detour through the row below
+        Grid l_next = Grid.CreateGrid(l_game.map);
+        Pathfinding.FindPath(cell(l_game, 0, 0), cell(l_game, 1, 0), l_next);
+        Assert.Equal(new[] { cell(l_game, 1, 0) }, l_next.path.Select(x => (Vector2)x.worldPosition));
     }
 
     [Fact]

@@ -61,6 +61,17 @@ public class MapRulesTests
         Assert.Equal(l_wanted, l_found);
     }
 
+    [Fact]
+    public void aFallingWalkerIsPlannedFirstAndLandsBeforeAnotherWalksUnderIt()
+    {
+        using Play l_play = play(out GameController l_game, level(new[] { "#######", "#..w..#", "#.....#", "#....W#", "#######", "#P....#", "#######" }));
+
+        swipes(l_play, "RR");
+
+        Assert.NotNull(at<Walker>(l_game, MapController.ENTITY_LAYER, 3, 3));
+        Assert.NotNull(at<Walker>(l_game, MapController.ENTITY_LAYER, 4, 3));
+    }
+
     [Theory]
     [InlineData("walking into a walker", "#####/#PW.#/#####", "", "R", "dead")]
     [InlineData("falling onto spikes", "#####/#P..#/##^##/#####", "", "R", "dead")]
