@@ -2,6 +2,7 @@ using GoogleMobileAds.Api;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 
@@ -145,7 +146,7 @@ public class AdsManager : MonoBehaviour
                             displayMode = (configNode.InnerText == "onRestart") ? AdsDisplayMode.OnRestart : AdsDisplayMode.OnEndScreen;
                             if (configNode.Attributes.GetNamedItem("delay") != null)
                             {
-                                delayBeforeDisplayingAd = float.Parse(configNode.Attributes.GetNamedItem("delay").Value);
+                                delayBeforeDisplayingAd = float.Parse(configNode.Attributes.GetNamedItem("delay").Value, CultureInfo.InvariantCulture);
                             }
                             break;
                         case "enabled":

@@ -36,9 +36,8 @@ public class Cloud : MonoBehaviour
         ghostRenderer.sprite = m_renderer.sprite;
         ghostRenderer.drawMode = m_renderer.drawMode;
         ghostRenderer.size = m_renderer.size;
-        // The ghost uses the same material, so the fade and the offset set here also act on the
-        // live cloud's material.
-        ghostRenderer.material = m_renderer.material;
+        // The ghost fades a copy of the material, so the live cloud's stays as it is.
+        ghostRenderer.material = new Material(m_renderer.material);
         ghostRenderer.material.mainTextureOffset = m_renderer.material.mainTextureOffset;
         ghostRenderer.sortingOrder = m_renderer.sortingOrder + 1;
         ghostRenderer.material.DOFade(0f, 0.6f).OnComplete( () => {

@@ -81,6 +81,23 @@ public class AdsTests
     }
 
     [Fact]
+    public void aFractionalDisplayDelayReadsTheSameUnderADecimalCommaLocale()
+    {
+        ConfigServer.serve(ADS_CONFIG, @"<ads><config><mode>game</mode><display delay=""0.5"">onEndScreen</display><start>0</start><frequency>1</frequency></config></ads>");
+        System.Globalization.CultureInfo l_culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");
+        try
+        {
+            using Play l_play = Play.start();
+            Assert.Equal(new[] { 1, 2 }, adsShownAt(l_play, 2));
+        }
+        finally
+        {
+            System.Globalization.CultureInfo.CurrentCulture = l_culture;
+        }
+    }
+
+    [Fact]
     public void adsStayOffOncePurchasedOrWhereThePlatformsConfigDisablesThem()
     {
         ConfigServer.serve(ADS_CONFIG, @"<ads><config><mode>game</mode><start>0</start><frequency>1</frequency></config>

@@ -258,6 +258,8 @@ public class GameplayTests
         Assert.NotNull(at<Walker>(l_game, MapController.ENTITY_LAYER, 7, 1));
         Assert.Equal((0, false), (l_game.vampireKillCount, l_game.crossCollected));
         Assert.Equal(3, l_play.app.playerData.undoCount);
+        // each undo's ghost fades out, the cloud itself stays
+        Assert.Equal(1f, Object.FindObjectOfType<Cloud>().GetComponent<SpriteRenderer>().material.color.a);
         l_play.swipe(Vector2.right);
         Assert.True(l_game.crossCollected);
     }

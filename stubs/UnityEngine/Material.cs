@@ -10,5 +10,11 @@ namespace UnityEngine
         {
             name = p_name;
         }
+
+        public Material(Material p_source) : this(p_source.name)
+        {
+            color = p_source.color;
+            mainTextureOffset = p_source.mainTextureOffset;
+        }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Renderer (Unity engine): nothing is drawn; it holds whether it is enabled, its
-// sorting order and its material (made on first use; assigning one shares it, as the callers expect).
+// sorting order and its material (made on first use; an assigned one is used as it is).
 namespace UnityEngine
 {
     public class Renderer : Component
