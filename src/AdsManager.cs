@@ -278,6 +278,10 @@ public class AdsManager : MonoBehaviour
 
     private void LoadInterstitialRequest(string id)
     {
+        if (interstitialAd != null)
+        {
+            interstitialAd.Destroy();
+        }
         interstitialAd = new InterstitialAd(id);
 
         AdRequest request = new AdRequest.Builder().Build();

@@ -113,7 +113,7 @@ public class MapController : MonoBehaviour
     {
         // The y range runs one row past height because createLevel places row 0 at y = height. For
         // example, height 5 gives rows y = 5..1, and y = 0 is out of bounds.
-        return l_position.x < m_level.width && l_position.x > -1f && l_position.y < m_level.height + 1 && l_position.y > -1f;
+        return l_position.x < m_level.width && l_position.x > -1f && l_position.y < m_level.height + 1 && l_position.y > 0f;
     }
 
     public bool canMove(Entity p_entity, Vector2 p_direction)

@@ -30,6 +30,9 @@ public class Popup : View
     {
         doPopupInAnimation(m_content, m_content.GetComponent<CanvasGroup>(), m_background);
 
+        // A popup closed by code kept its listeners, so they come off before being added again.
+        removeListeners();
+
         if (m_closeButton)
             m_closeButton.onClick.AddListener(onCloseButton);
 

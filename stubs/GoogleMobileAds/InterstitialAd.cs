@@ -1,7 +1,7 @@
 // Stand-in for GoogleMobileAds.Api (Google Mobile Ads SDK): InterstitialAd, AdRequest and its Builder. No ad
 // network: an ad requested with LoadAd is loaded from the next frame on, as a network answer comes later
 // (with Application.internetReachability NotReachable it stays unloaded); Show raises OnAdOpening, logs
-// "ads: interstitial shown", raises OnAdClosed, and the ad is used up.
+// "ads: interstitial shown", raises OnAdClosed, and the ad is used up; Destroy drops it.
 using System;
 using UnityEngine;
 
@@ -33,6 +33,8 @@ namespace GoogleMobileAds.Api
         }
 
         public bool IsLoaded() => m_requestFrame >= 0 && Time.frameCount > m_requestFrame;
+
+        public void Destroy() => m_requestFrame = -1;
 
         public void Show()
         {
