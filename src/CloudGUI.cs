@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class CloudGUI : MonoBehaviour
 {
-    public const float PIXELS_PER_FRAME = 12;
+    public const float PIXELS_PER_SECOND = 12;
     private float m_pixelSize;
     private SpriteRenderer m_renderer;
 
@@ -21,6 +21,6 @@ public class CloudGUI : MonoBehaviour
     public void move()
     {
         // Scrolls at 12 texture pixels per second, independent of frame rate.
-        m_renderer.material.mainTextureOffset += new Vector2(-m_pixelSize * PIXELS_PER_FRAME * Time.deltaTime, 0f);
+        m_renderer.material.mainTextureOffset += new Vector2(-m_pixelSize * PIXELS_PER_SECOND * Time.deltaTime, 0f);
     }
 }

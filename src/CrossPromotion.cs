@@ -158,7 +158,7 @@ public class CrossPromotion : MonoBehaviour {
 		System.DateTime epochStart = new System.DateTime(1970, 1, 1, 8, 0, 0, System.DateTimeKind.Utc);
 		int timestamp = (int)(System.DateTime.UtcNow - epochStart).TotalSeconds;
 		
-		int dayDiff = timestamp - lastSessionTime;
+		int secondsSinceReset = timestamp - lastSessionTime;
 		
 		// Example: start 1 and frequency 2 show on sessions 1, 3, 5; frequency 0 or less never
 		// shows. The last check is needed because C# % gives 0 for -2 % 2, which would match
@@ -168,7 +168,7 @@ public class CrossPromotion : MonoBehaviour {
 			// resetPeriod is in hours: once that many have passed since the last reset the counter
 			// restarts at 0, otherwise it advances from the stored value, and the default -1 gives
 			// 0.
-			if(dayDiff >= (resetPeriod * 3600)) {
+			if(secondsSinceReset >= (resetPeriod * 3600)) {
 				PlayerPrefs.SetInt("crossPromotionLastSessionTime", timestamp);
 				
 				rollingCounter = 0;

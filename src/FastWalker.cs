@@ -48,12 +48,12 @@ public class FastWalker : Character
     private void setupGhosts()
     {
         float alpha = 1.0f;
-        float a = alpha / ( m_ghosts.Count + 1 );
+        float alphaStep = alpha / ( m_ghosts.Count + 1 );
         for( int i = 0; i < m_ghosts.Count; ++i )
         {
             Transform ghost = m_ghosts[i];
             SpriteRenderer renderer = ghost.GetComponent<SpriteRenderer>();
-            alpha -= a;
+            alpha -= alphaStep;
             renderer.color = new Color( 1.0f, 1.0f, 1.0f, alpha );
             renderer.sortingOrder = ( 200 + 4 - 1 ) - i;
             ghost.SetParent( transform.parent );

@@ -45,18 +45,18 @@ public class Golem : Character
         float investigativePos = m_controller.player.position.x;
 
         // Player is facing the enemy
-        bool killPatrol = !( position.x >= investigativePos && m_controller.player.looking.Equals( Vector2.left ) 
+        bool playerFacing = !( position.x >= investigativePos && m_controller.player.looking.Equals( Vector2.left ) 
             || ( position.x <= investigativePos && m_controller.player.looking.Equals( Vector2.right ) ) );
 
         if( m_stateController.current.Equals( GameStateDefinition.ENEMY_MOVE ) )
         {
             // During ENEMY_MOVE a watched statue keeps whatever animation it already has.
-            if( killPatrol == false && !m_animator.currentAnimationName.Equals( "walk" ) )
+            if( playerFacing == false && !m_animator.currentAnimationName.Equals( "walk" ) )
             {
                 m_animator.Play( "walk" );
             }
         }
-        else if( killPatrol == true )
+        else if( playerFacing == true )
         {
             if( !m_animator.currentAnimationName.Equals( "blink" ) )
             {

@@ -27,14 +27,14 @@ public class Grid{
 				Vector2 pos = new Vector2(i, j);
 				
 				Entity entFloor = p_map.getEntity(0, pos);
-				bool floorWalkable = entFloor != null && (entFloor.id & 549) != 0x0;
+				bool floorBlocks = entFloor != null && (entFloor.id & 549) != 0x0;
 				
 				Entity entWall = p_map.getEntity(1, pos);
-				bool wallWalkable = entWall != null && (entWall.id & 1) == 0x0;
+				bool entityBlocks = entWall != null && (entWall.id & 1) == 0x0;
 
 				// A cell is blocked when its floor entity matches mask 549 or a wall entity exists
 				// with bit 0 clear; cells empty on both layers are walkable.
-				bool walkable = !floorWalkable && !wallWalkable;
+				bool walkable = !floorBlocks && !entityBlocks;
 				
 				grid.nodes[i, j] = new Node(walkable, pos, i, j);
 				

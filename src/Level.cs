@@ -84,8 +84,8 @@ public class Level
             }
             level.Add(layer);
         }
-        string s = string.Empty;
-        s += "CONNECTIONS\n";
+        string debugText = string.Empty;
+        debugText += "CONNECTIONS\n";
         // Parse connections
         connections = new List<Connection>();
         if (connectionList != null)
@@ -100,10 +100,10 @@ public class Level
                 connection.source = new Vector2(getInt(conn, "sx"), sy);
                 connection.target = new Vector2(getInt(conn, "mx"), my);
                 connections.Add(connection);
-                s += string.Format("{0} => {1}\n", connection.source, connection.target);
+                debugText += string.Format("{0} => {1}\n", connection.source, connection.target);
             }
         }
-        s += "PATHS\n";
+        debugText += "PATHS\n";
         // Parse paths
         paths = new List<NodePath>();
         if (pathList != null)
@@ -114,28 +114,28 @@ public class Level
                 path.target = new Vector2(getInt(pathObj, "x"), height - getInt(pathObj, "y"));
                 path.points = new List<Vector2>();
                 IList pointsList = pathObj["pts"] as IList;
-                s += string.Format("target: {0}\n", path.target);
+                debugText += string.Format("target: {0}\n", path.target);
                 // A path entry without "pts" leaves pointsList null and this loop throws.
                 foreach (IDictionary pathPoint in pointsList)
                 {
                     Vector2 p = new Vector2(getInt(pathPoint, "x"), height - getInt(pathPoint, "y"));
                     path.points.Add(p);
-                    s += string.Format("node: {0}\n", p);
+                    debugText += string.Format("node: {0}\n", p);
                 }
                 paths.Add(path);
             }
         }
-        // The text built in s is assembled here but never returned or stored by this method.
+        // The text built in debugText is assembled here but never returned or stored by this method.
         for (int i = 0; i < level.Count; i++)
         {
-            s += string.Format("{0}\n", LAYER_NAMES[i]);
+            debugText += string.Format("{0}\n", LAYER_NAMES[i]);
             for (int h = 0; h < height; h++)
             {
                 for (int w = 0; w < width; w++)
                 {
-                    s += string.Format("{0},", level[i][h, w]);
+                    debugText += string.Format("{0},", level[i][h, w]);
                 }
-                s += "\n";
+                debugText += "\n";
             }
         }
     }

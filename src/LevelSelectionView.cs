@@ -125,11 +125,11 @@ public class LevelSelectionView : View
     //-----------------------------------
     private void onLevelButton()
     {
-        PlayerLevelData currPlayerData = m_playerData.levelData[m_currentLevel];
+        PlayerLevelData currPlayerLevelData = m_playerData.levelData[m_currentLevel];
 
         // Checked again even though the play button is disabled for locked levels, so a locked
         // level never starts.
-        if (currPlayerData.unlocked)
+        if (currPlayerLevelData.unlocked)
             m_levelAction?.Invoke();
     }
 

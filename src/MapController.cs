@@ -127,14 +127,12 @@ public class MapController : MonoBehaviour
         }
         Dictionary<Vector2, Entity> l_physics = m_map[MapController.PHYSICS_LAYER];
         Dictionary<Vector2, Entity> l_entities = m_map[MapController.ENTITY_LAYER];
-        Dictionary<Vector2, Entity> l_enemiesShot = m_map[MapController.PLAYER_MISSILE_LAYER];
-        Dictionary<Vector2, Entity> l_enemiesShotBack = m_map[MapController.ENEMY_MISSILE_LAYER];
         if (p_direction.Equals(Vector2.up))
         {
             Vector2 l_desitination = l_current + Vector2.up;
             Vector2 l_desitinationUnder = l_current + Vector2.down;
 
-            bool l_missile = l_entities.ContainsKey(l_desitination);
+            bool l_occupied = l_entities.ContainsKey(l_desitination);
             // Blocked when the cell above holds any entity or a wall. Without a wall, rising is
             // allowed when the entity does not fall, or stands on walkable ground, on another
             // entity, or on a ladder.
@@ -142,10 +140,10 @@ public class MapController : MonoBehaviour
             // A ladder below counts as support for moving up, but a ladder in the current cell is
             // checked separately below.
             bool l_underWalkble = l_physics.ContainsKey(l_desitinationUnder) && (l_physics[l_current + Vector2.down].id & (Level.WALL | Level.ROAD | Level.LADDER | Level.MOVABLE)) != 0;
-            bool l_missileUnder = l_entities.ContainsKey(l_desitinationUnder);
+            bool l_occupiedUnder = l_entities.ContainsKey(l_desitinationUnder);
             bool l_ladder = l_physics.ContainsKey(l_current) && (l_physics[l_current].id & Level.LADDER) != 0;
 
-            return !l_missile && !l_wall && (!p_entity.falls || l_underWalkble || l_missileUnder || l_ladder);
+            return !l_occupied && !l_wall && (!p_entity.falls || l_underWalkble || l_occupiedUnder || l_ladder);
         }
         else if (p_direction.Equals(Vector2.right))
         {
@@ -155,11 +153,11 @@ public class MapController : MonoBehaviour
 
             bool l_wall = l_physics.ContainsKey(l_next) && (l_physics[l_next].id & Level.WALL) != 0;
 
-            bool l_enemy = l_entities.ContainsKey(l_next);
+            bool l_occupied = l_entities.ContainsKey(l_next);
 
             bool l_missile = l_physics.ContainsKey(l_next) && (l_physics[l_next].id & Level.MISSILE) != 0;
 
-            bool l_shoot = inBounds(l_skip);
+            bool l_skipInBounds = inBounds(l_skip);
 
             // Any of the low two id bits counts as a player-side entity for the push-through test
             // below.
@@ -169,7 +167,7 @@ public class MapController : MonoBehaviour
 
             // A player-side entity may not step into a missile cell when a receiver stands two
             // cells beyond it inside bounds. Patrolling entities never step into a missile cell.
-            return !l_wall && !l_enemy && (!p_entity.patrolling || !l_missile) && !(l_shoot && l_isPlayerEntity && l_missile && l_isReceiver);
+            return !l_wall && !l_occupied && (!p_entity.patrolling || !l_missile) && !(l_skipInBounds && l_isPlayerEntity && l_missile && l_isReceiver);
         }
         else if (p_direction.Equals(Vector2.left))
         {
@@ -178,17 +176,17 @@ public class MapController : MonoBehaviour
 
             bool l_wall = l_physics.ContainsKey(l_next) && (l_physics[l_current + Vector2.left].id & Level.WALL) != 0;
 
-            bool l_enemy = l_entities.ContainsKey(l_next);
+            bool l_occupied = l_entities.ContainsKey(l_next);
 
             bool l_missile = l_physics.ContainsKey(l_next) && (l_physics[l_next].id & Level.MISSILE) != 0;
 
-            bool l_shoot = inBounds(l_skip);
+            bool l_skipInBounds = inBounds(l_skip);
 
             bool l_isPlayerEntity = (l_id & 3) != 0;
 
             bool l_isReceiver = l_entities.ContainsKey(l_skip);
 
-            return !l_wall && !l_enemy && (!p_entity.patrolling || !l_missile) && !(l_shoot && l_isPlayerEntity && l_missile && l_isReceiver);
+            return !l_wall && !l_occupied && (!p_entity.patrolling || !l_missile) && !(l_skipInBounds && l_isPlayerEntity && l_missile && l_isReceiver);
         }
         else if (p_direction.Equals(Vector2.down))
         {
@@ -198,9 +196,9 @@ public class MapController : MonoBehaviour
             // into walls, roads or movables.
             bool l_wall = l_physics.ContainsKey(l_desitination) && (l_physics[l_desitination].id & (Level.WALL | Level.ROAD | Level.MOVABLE)) != 0;
 
-            bool l_missile = l_entities.ContainsKey(l_desitination);
+            bool l_occupied = l_entities.ContainsKey(l_desitination);
 
-            return !l_wall && !l_missile;
+            return !l_wall && !l_occupied;
         }
         return false;
     }
@@ -222,9 +220,9 @@ public class MapController : MonoBehaviour
     public bool grounded(Vector2 p_position, bool p_canClimb = false)
     {
         bool l_hardWall = containsObject(PHYSICS_LAYER, p_position + Vector2.down, Level.WALL | Level.LADDER | Level.ROAD | Level.MOVABLE);
-        bool l_open = hasEntity(ENTITY_LAYER, p_position + Vector2.down);
+        bool l_entityBelow = hasEntity(ENTITY_LAYER, p_position + Vector2.down);
         bool l_canClimb = p_canClimb && containsObject(PHYSICS_LAYER, p_position, Level.LADDER);
-        return l_hardWall || l_open || l_canClimb;
+        return l_hardWall || l_entityBelow || l_canClimb;
     }
 
     public bool climbing(Vector2 p_position)
@@ -668,10 +666,10 @@ public class MapController : MonoBehaviour
         {
             return null;
         }
-        Vector2 l_doorOrigin = Vector2.zero;
+        Vector2 l_doorOpen = Vector2.zero;
         float l_flipX = 1f;
         int l_rotateAmount = 0;
-        int l_cloneAmount = 0;
+        int l_plusCount = 0;
         // The id carries modifiers. '%' mirrors the entity on x. Each '+' rotates it by -90
         // degrees and also serves as the BulletBlock direction count. For example, "X++" gives a
         // rotation of -180 and a direction of 2.
@@ -682,23 +680,23 @@ public class MapController : MonoBehaviour
         }
         if(p_id.Contains("+"))
         {
-            l_cloneAmount = p_id.Count(x => x == '+');
-            l_rotateAmount = l_cloneAmount;
+            l_plusCount = p_id.Count(x => x == '+');
+            l_rotateAmount = l_plusCount;
             p_id = p_id.Replace("+", string.Empty);
         }
         if (p_id.Equals("DoorClosedMC"))
         {
-            l_doorOrigin = Vector2.zero;
+            l_doorOpen = Vector2.zero;
             p_id = "DoorMC";
         }
         else if (p_id.Equals("DoorOpenLeftMC"))
         {
-            l_doorOrigin = Vector2.left;
+            l_doorOpen = Vector2.left;
             p_id = "DoorMC";
         }
         else if (p_id.Equals("DoorOpenRightMC"))
         {
-            l_doorOrigin = Vector2.right;
+            l_doorOpen = Vector2.right;
             p_id = "DoorMC";
         }
         // The prefab folder is chosen by grid layer name, so p_layer is shifted back by +1.
@@ -732,7 +730,7 @@ public class MapController : MonoBehaviour
 
         if(l_entity is Door)
         {
-            ((Door)l_entity).setDoor(l_doorOrigin, false);
+            ((Door)l_entity).setDoor(l_doorOpen, false);
         }
 
         if(l_entity is BulletBlock)
@@ -740,7 +738,7 @@ public class MapController : MonoBehaviour
             // A BulletBlock keeps an upright sprite and uses the '+' count as its firing direction
             // instead of a rotation.
             l_entityContainer.eulerAngles = Vector3.zero;
-            ((BulletBlock)l_entity).setDirection(l_cloneAmount);
+            ((BulletBlock)l_entity).setDirection(l_plusCount);
         }
 
         if (null != p_meta)

@@ -91,8 +91,8 @@ public class Missile : Entity
 			return;
         }
 
-        Entity player = m_map.getEntity(MapController.ENTITY_LAYER, position + direction);
-        if (player != null && (player.id & Entity.DOOR) != 0) {
+        Entity l_nextEntity = m_map.getEntity(MapController.ENTITY_LAYER, position + direction);
+        if (l_nextEntity != null && (l_nextEntity.id & Entity.DOOR) != 0) {
             death();
         } else {
             base.planMove();

@@ -59,13 +59,13 @@ public class PathCharacter : Character
 
             Vector2 direction = Vector2.zero;
             if (p_path.Count > i + 1) {
-                Vector2 dir = p_path[i + 1];
+                Vector2 nextNode = p_path[i + 1];
 
-                while ((dir + direction).Equals(nodePos) == false) {
+                while ((nextNode + direction).Equals(nodePos) == false) {
                     createNode(nodePos);
                     direction = new Vector2(
-                        System.Math.Sign(dir.x - nodePos.x),
-                        System.Math.Sign(dir.y - nodePos.y)
+                        System.Math.Sign(nextNode.x - nodePos.x),
+                        System.Math.Sign(nextNode.y - nodePos.y)
                         );
                     nodePos += direction;
                 }

@@ -94,8 +94,8 @@ public class Player : Character
             if (!m_animator.currentAnimationName.Equals("INTRO")) {
                 // m_playedReload is only ever set to true, so the reload sound plays once per
                 // instance, on frame 3.
-                m_animator.PlayWithOnKeyFrameEvent("INTRO", (x, y, f, s) => {
-                    if (f == 3 && !m_playedReload) {
+                m_animator.PlayWithOnKeyFrameEvent("INTRO", (animation, clip, frame, sprite) => {
+                    if (frame == 3 && !m_playedReload) {
                         m_playedReload = true;
                         AudioManager.Instance.play("Hunter/Reload");
                     }
@@ -103,8 +103,8 @@ public class Player : Character
             }
         } else if (m_stateController.current == GameStateDefinition.FINISH) {
             if (!m_animator.currentAnimationName.Equals("FINISH")) {
-                m_animator.PlayWithOnKeyFrameEvent("FINISH", (x, y, f, s) => {
-                    if (f == 10) {
+                m_animator.PlayWithOnKeyFrameEvent("FINISH", (animation, clip, frame, sprite) => {
+                    if (frame == 10) {
                         AudioManager.Instance.play("Hunter/Exit");
                     }
                 });

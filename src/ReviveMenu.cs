@@ -73,14 +73,14 @@ public class ReviveMenu : View
         base.close();
     }
 
-    public void addReviveAction(System.Action p_restartAction)
+    public void addReviveAction(System.Action p_reviveAction)
     {
-        this.m_reviveAction += p_restartAction;
+        this.m_reviveAction += p_reviveAction;
     }
 
-    public void removeReviveAction(System.Action p_restartAction)
+    public void removeReviveAction(System.Action p_reviveAction)
     {
-        this.m_reviveAction -= p_restartAction;
+        this.m_reviveAction -= p_reviveAction;
     }
 
     //----------------------------------------------

@@ -24,12 +24,12 @@ public class SpawnWalker : Entity {
         }
 
         if (m_spawning) {
-            Entity one = m_map.getEntity(1, position);
-            Entity two = m_map.getEntity(2, position);
+            Entity entity = m_map.getEntity(1, position);
+            Entity playerMissile = m_map.getEntity(2, position);
 
             // Waits until layers 1 and 2 are both empty here; the walker heads to the player's
             // side, left when level.
-            if (one == null && two == null) {
+            if (entity == null && playerMissile == null) {
                 int dir = -1;
                 if (m_controller.player.position.x > position.x) {
                     dir = 1;

@@ -122,9 +122,9 @@ public class ViewController : MonoBehaviour
         // Every ViewDefinition passed in must be registered in initialize, or the dictionary
         // lookup throws.
         RectTransform l_resource = Resources.Load<RectTransform>(m_views[p_definition]);
-        RectTransform l_viewPrefab = Instantiate(l_resource);
-        l_viewPrefab.SetParent(m_viewCanvas, false);
-        View l_view = l_viewPrefab.GetComponent<View>();
+        RectTransform l_viewInstance = Instantiate(l_resource);
+        l_viewInstance.SetParent(m_viewCanvas, false);
+        View l_view = l_viewInstance.GetComponent<View>();
         l_view.initialize(m_controller);
         m_open.Add(p_definition, l_view);
         return l_view;
