@@ -64,31 +64,26 @@ public class BulletBlock : Entity
     /// </summary>
     public void setDirection(int l_direction)
     {
-        Vector2 v1;
         switch (l_direction)
         {
             case 1:
-                v1 = Vector2.right;
-                looking = v1;
-                direction = v1;
+                looking = Vector2.right;
+                direction = Vector2.right;
                 m_animSuffix = "R_L";
                 break;
             case 2:
-                v1 = Vector2.down;
-                looking = v1;
-                direction = v1;
+                looking = Vector2.down;
+                direction = Vector2.down;
                 m_animSuffix = "U_D";
                 break;
             case 3:
-                v1 = Vector2.left;
-                looking = v1;
-                direction = v1;
+                looking = Vector2.left;
+                direction = Vector2.left;
                 m_animSuffix = "R_L";
                 break;
             case 0:
-                v1 = Vector2.up;
-                looking = v1;
-                direction = v1;
+                looking = Vector2.up;
+                direction = Vector2.up;
                 m_animSuffix = "U_D";
                 break;
         }

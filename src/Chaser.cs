@@ -178,9 +178,8 @@ public class Chaser : Character
             d = m_nodes[(int)position.y, (int)position.x + 1];
             if (d != PATH_WALL && d < min)
             {
-                Vector2 right = Vector2.right;
-                looking = right;
-                direction = right;
+                looking = Vector2.right;
+                direction = Vector2.right;
                 min = d;
             }
         }
@@ -189,9 +188,8 @@ public class Chaser : Character
             d = m_nodes[(int)position.y, (int)position.x - 1];
             if (d != PATH_WALL && d < min)
             {
-                Vector2 left = Vector2.left;
-                looking = left;
-                direction = left;
+                looking = Vector2.left;
+                direction = Vector2.left;
                 min = d;
             }
         }

@@ -104,7 +104,7 @@ public class Entity : MonoBehaviour
     // Read the position from the Unity transform
     public Vector2 getPosition()
     {
-        return (Vector2)transform.position;
+        return transform.position;
     }
 
     // Check if a step in a certain direction stays inside the map
@@ -142,7 +142,7 @@ public class Entity : MonoBehaviour
         {
             // Advances a third of a unit per call, so a one-tile step takes three calls.
             transform.position = Vector3.MoveTowards( transform.position,
-                (Vector3)position, 1.0f / 3.0f );
+                position, 1.0f / 3.0f );
         }
     }
 
@@ -171,7 +171,7 @@ public class Entity : MonoBehaviour
 
         // The lean shrinks as turns pass: turnCount 1 gives 0.7 units, turnCount 7 gives 0.1.
         float offset = 0.7f / m_controller.turnCount;
-        transform.position = (Vector3)( position + ( killedPlayer * offset ) );
+        transform.position = position + ( killedPlayer * offset );
     }
 
     // Store the direction towards the player that was killed
@@ -217,11 +217,8 @@ public class Entity : MonoBehaviour
                 // Player gets no sound when containsObject(0, position, 2) holds.
                 if( !m_map.canFall( position, (this is Player && active) ) )
                 {
-                    if( ( this is Player ) && m_map.containsObject( 0,
+                    if( !( this is Player ) || !m_map.containsObject( 0,
                         position, 2 ) )
-                    {
-                    }
-                    else
                     {
                         SingletonBehaviour<AudioManager>.Instance.playDistanceSound( "Hunter/Land", m_controller.player.position,
                                 position, 1, 1.0f );
@@ -397,7 +394,7 @@ public class Entity : MonoBehaviour
         {
             // Active entities are re-registered in the map; inactive ones are not removed here.
             m_map.addEntity( layer, this );
-            transform.position = (Vector3)position;
+            transform.position = position;
             if( l_activeBefore == false )
             {
                 // A revived entity fades in from transparent over 0.6 s, then gets the onRevive

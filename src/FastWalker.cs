@@ -115,12 +115,12 @@ public class FastWalker : Character
         if( l_diffX == 2 )
         {
             transform.position = Vector3.MoveTowards( transform.position,
-                (Vector3)m_targetPoint, 2.0f / 3.0f );
+                m_targetPoint, 2.0f / 3.0f );
         }
         else
         {
             transform.position = Vector3.MoveTowards( transform.position,
-                (Vector3)m_targetPoint, 1.0f / 3.0f );
+                m_targetPoint, 1.0f / 3.0f );
         }
     }
 

@@ -112,7 +112,7 @@ public class GameController : MonoBehaviour
         {
             m_shakeTween.Complete(true);
         }
-        m_shakeTween = m_cam.transform.DOPunchPosition((Vector3)(p_amount * PIXEL_SIZE), SHAKE_TIME, 10, 1f, false);
+        m_shakeTween = m_cam.transform.DOPunchPosition(p_amount * PIXEL_SIZE, SHAKE_TIME, 10, 1f, false);
     }
 
     /// <summary>

@@ -75,7 +75,7 @@ public class PathCharacter : Character
 
     protected virtual void createNode(Vector2 l_pos)
     {
-        Transform node = Instantiate(m_nodePrefab) as Transform;
+        Transform node = Instantiate(m_nodePrefab);
         // Parented beside the character, not under it, so the markers stay put while it walks.
         node.SetParent(transform.parent);
 

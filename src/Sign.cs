@@ -92,6 +92,6 @@ public class Sign : Entity {
         base.applyMeta(p_meta);
         
         // Loading saved state takes the sign off its map layer.
-        m_map.removeEntity(layer, this as Entity);
+        m_map.removeEntity(layer, this);
     }
 }
