@@ -17,7 +17,7 @@ public class AcidWalker : Character
         id = 0x200;
         falls = true;
         patrolling = true;
-        team = 2;
+        team = ENEMY;
         looking = (transform.localScale.x == 1f) ? Vector2.right : Vector2.left;
         m_reverseFlip = true;
         setRenderOrder(4);
@@ -37,7 +37,7 @@ public class AcidWalker : Character
         position += Vector2.down;
         if (position.y > 0f)
         {
-            Entity ground = m_map.getEntity(0, position);
+            Entity ground = m_map.getEntity(MapController.PHYSICS_LAYER, position);
             if (ground != null)
             {
                 applyAcid(position);
@@ -51,7 +51,7 @@ public class AcidWalker : Character
     /// </summary>
     public void applyAcid(Vector2 p_position)
     {
-        Entity ground = m_map.getEntity(0, p_position);
+        Entity ground = m_map.getEntity(MapController.PHYSICS_LAYER, p_position);
         if (ground != null)
         {
             ground.erase();
@@ -59,24 +59,24 @@ public class AcidWalker : Character
             m_acidTile.position = p_position;
             AcidTile acidTile = m_acidTile.GetComponent<AcidTile>();
             acidTile.playAcidDrip();
-            Entity topEntity = m_map.getEntity(0, p_position + Vector2.up);
-            Entity bottomEntity = m_map.getEntity(0, p_position + Vector2.down);
-            Entity rightEntity = m_map.getEntity(0, p_position + Vector2.right);
-            Entity leftEntity = m_map.getEntity(0, p_position + Vector2.left);
+            Entity topEntity = m_map.getEntity(MapController.PHYSICS_LAYER, p_position + Vector2.up);
+            Entity bottomEntity = m_map.getEntity(MapController.PHYSICS_LAYER, p_position + Vector2.down);
+            Entity rightEntity = m_map.getEntity(MapController.PHYSICS_LAYER, p_position + Vector2.right);
+            Entity leftEntity = m_map.getEntity(MapController.PHYSICS_LAYER, p_position + Vector2.left);
             // Edge pieces show only on sides whose ground neighbour has bit 0 of its id set.
-            if (topEntity != null && (topEntity.id & 1) != 0)
+            if (topEntity != null && (topEntity.id & WALL) != 0)
             {
                 acidTile.topTile.SetActive(true);
             }
-            if (bottomEntity != null && (bottomEntity.id & 1) != 0)
+            if (bottomEntity != null && (bottomEntity.id & WALL) != 0)
             {
                 acidTile.bottomTile.SetActive(true);
             }
-            if (rightEntity != null && (rightEntity.id & 1) != 0)
+            if (rightEntity != null && (rightEntity.id & WALL) != 0)
             {
                 acidTile.rightTile.SetActive(true);
             }
-            if (leftEntity != null && (leftEntity.id & 1) != 0)
+            if (leftEntity != null && (leftEntity.id & WALL) != 0)
             {
                 acidTile.leftTile.SetActive(true);
             }

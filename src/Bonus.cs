@@ -11,7 +11,7 @@ public class Bonus : Entity
         base.initialize(p_controller, p_layer);
         setRenderOrder(6);
         id = 0x1000;
-        layer = 0;
+        layer = MapController.PHYSICS_LAYER;
     }
 
     public override void planMove()

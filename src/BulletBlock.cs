@@ -26,10 +26,10 @@ public class BulletBlock : Entity
         base.initialize(p_controller, p_layer);
         id = 8;
         setRenderOrder(6);
-        team = 2;
+        team = ENEMY;
         // The attached wall goes into layer 0 so the block also acts as ground.
         m_wall.initialize(p_controller, 0);
-        m_map.addEntity(0, m_wall);
+        m_map.addEntity(MapController.PHYSICS_LAYER, m_wall);
     }
 
     public override void planMove()
@@ -44,7 +44,7 @@ public class BulletBlock : Entity
             m_count = m_shootDelay;
             // The missile moves right away in this turn so it does not sit on the block's own
             // cell.
-            Missile missile = m_map.createMissile(1, position, direction, 2);
+            Missile missile = m_map.createMissile(1, position, direction, ENEMY);
             missile.planMove();
             m_fired = true;
             SingletonBehaviour<AudioManager>.Instance.playDistanceSound("Skull/Shoot", m_controller.player.position, position, 4, 0.5f);
@@ -149,7 +149,7 @@ public class BulletBlock : Entity
             m_animator.Play(string.Format("IDLE_{0}", m_animSuffix));
         }
         // The wall is added back each restore since undo may have rebuilt layer 0.
-        m_map.addEntity(0, m_wall);
+        m_map.addEntity(MapController.PHYSICS_LAYER, m_wall);
     }
 
     public override Meta getMeta()

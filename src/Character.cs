@@ -27,9 +27,9 @@ public class Character : Entity
         {
             // Team 2 is hit by missiles in layer 2 and team 1 by those in layer 3; the missile
             // always dies, but indestructible characters take no hit.
-            if (team == 2)
+            if (team == ENEMY)
             {
-                Missile missile = m_map.getEntity(2, position) as Missile;
+                Missile missile = m_map.getEntity(MapController.PLAYER_MISSILE_LAYER, position) as Missile;
                 if (null != missile)
                 {
                     missile.death();
@@ -39,9 +39,9 @@ public class Character : Entity
                     }
                 }
             }
-            else if (team == 1)
+            else if (team == PLAYER)
             {
-                Missile missile = m_map.getEntity(3, position) as Missile;
+                Missile missile = m_map.getEntity(MapController.ENEMY_MISSILE_LAYER, position) as Missile;
                 if (null != missile)
                 {
                     missile.death();
@@ -116,10 +116,10 @@ public class Character : Entity
         }
         if (!falls || !fallCheck())
         {
-            Entity player = m_map.getEntity(1, position + looking);
+            Entity player = m_map.getEntity(MapController.ENTITY_LAYER, position + looking);
             // Bit 0 of the id marks the player; a player straight ahead is hit and this character
             // stays put.
-            if ( null != player && (player.id & 1) != 0 )
+            if ( null != player && (player.id & PLAYER) != 0 )
             {
                 setKilledPlayer();
                 m_controller.player.hit();

@@ -28,7 +28,7 @@ public class Chaser : Character
         base.initialize(p_controller, p_layer);
         id = 0x400;
         patrolling = true;
-        team = 2;
+        team = ENEMY;
         indestructible = true;
         m_animator.Play("idle");
         m_reverseFlip = true;
@@ -47,8 +47,8 @@ public class Chaser : Character
         // A zero direction means no neighbour is reachable, and the chaser waits.
         if (!direction.Equals(Vector2.zero))
         {
-            Entity player = m_map.getEntity(1, position + direction);
-            if (player != null && (player.id & 1) != 0)
+            Entity player = m_map.getEntity(MapController.ENTITY_LAYER, position + direction);
+            if (player != null && (player.id & PLAYER) != 0)
             {
                 setKilledPlayer();
                 m_controller.player.hit();
@@ -125,7 +125,7 @@ public class Chaser : Character
                 if (nextPos.y > 0f)
                 {
                     Vector2 top = new Vector2(nextPos.x, nextPos.y - 1);
-                    if (m_nodes[(int)top.y, (int)top.x] == PATH_WALL && !m_map.isEntity(0, top, TILE_BLOCK) && !m_map.getEntity(1, top))
+                    if (m_nodes[(int)top.y, (int)top.x] == PATH_WALL && !m_map.isEntity(MapController.PHYSICS_LAYER, top, TILE_BLOCK) && !m_map.getEntity(MapController.ENTITY_LAYER, top))
                     {
                         queue.Enqueue(top);
                         m_nodes[(int)top.y, (int)top.x] = d + 1;
@@ -134,7 +134,7 @@ public class Chaser : Character
                 if (nextPos.x < width - 1f)
                 {
                     Vector2 right = new Vector2(nextPos.x + 1f, nextPos.y);
-                    if (m_nodes[(int)right.y, (int)right.x] == PATH_WALL && !m_map.isEntity(0, right, TILE_BLOCK) && !m_map.getEntity(1, right))
+                    if (m_nodes[(int)right.y, (int)right.x] == PATH_WALL && !m_map.isEntity(MapController.PHYSICS_LAYER, right, TILE_BLOCK) && !m_map.getEntity(MapController.ENTITY_LAYER, right))
                     {
                         queue.Enqueue(right);
                         m_nodes[(int)right.y, (int)right.x] = d + 1;
@@ -143,7 +143,7 @@ public class Chaser : Character
                 if (nextPos.y < height)
                 {
                     Vector2 bottom = new Vector2(nextPos.x, nextPos.y + 1);
-                    if (m_nodes[(int)bottom.y, (int)bottom.x] == PATH_WALL && !m_map.isEntity(0, bottom, DOWN_TILE_BLOCK + 0x0005) && !m_map.getEntity(1, bottom))
+                    if (m_nodes[(int)bottom.y, (int)bottom.x] == PATH_WALL && !m_map.isEntity(MapController.PHYSICS_LAYER, bottom, DOWN_TILE_BLOCK + 0x0005) && !m_map.getEntity(MapController.ENTITY_LAYER, bottom))
                     {
                         queue.Enqueue(bottom);
                         m_nodes[(int)bottom.y, (int)bottom.x] = d + 1;
@@ -152,7 +152,7 @@ public class Chaser : Character
                 if (nextPos.x > 0f)
                 {
                     Vector2 left = new Vector2(nextPos.x - 1, nextPos.y);
-                    if (m_nodes[(int)left.y, (int)left.x] == PATH_WALL && !m_map.isEntity(0, left, TILE_BLOCK) && !m_map.getEntity(1, left))
+                    if (m_nodes[(int)left.y, (int)left.x] == PATH_WALL && !m_map.isEntity(MapController.PHYSICS_LAYER, left, TILE_BLOCK) && !m_map.getEntity(MapController.ENTITY_LAYER, left))
                     {
                         queue.Enqueue(left);
                         m_nodes[(int)left.y, (int)left.x] = d + 1;

@@ -11,7 +11,7 @@ public class Crate : Entity
         base.initialize(p_controller, p_layer);
         id = 2;
         falls = true;
-        team = 1;
+        team = PLAYER;
         indestructible = true;
         setRenderOrder(1);
     }
@@ -25,9 +25,9 @@ public class Crate : Entity
     public override void checkCollision(bool init = false)
     {
         // Crates destroy enemy-layer missiles that enter their cell but take no damage themselves.
-        if (m_map.hasEntity(3, position))
+        if (m_map.hasEntity(MapController.ENEMY_MISSILE_LAYER, position))
         {
-            Entity missile = m_map.getEntity(3, position);
+            Entity missile = m_map.getEntity(MapController.ENEMY_MISSILE_LAYER, position);
             missile.death();
         }
     }

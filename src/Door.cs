@@ -7,7 +7,7 @@ public class Door : Entity
 	public override void initialize(GameController p_controller, int p_layer)
 	{
 		base.initialize(p_controller, p_layer);
-		team = 1;
+		team = PLAYER;
 		setRenderOrder(5);
 		// The door also registers on the tile below its position, so it occupies two cells on the
 		// map.

@@ -214,10 +214,10 @@ public class Entity : MonoBehaviour
             if( direction.Equals( Vector2.down ) )
             {
                 // The landing sound plays only on a downward step that can fall no further; the
-                // Player gets no sound when containsObject(0, position, 2) holds.
+                // Player gets no sound when containsObject(PHYSICS_LAYER, position, 2) holds.
                 if( !m_map.canFall( position, (this is Player && active) ) )
                 {
-                    if( !( this is Player ) || !m_map.containsObject( 0,
+                    if( !( this is Player ) || !m_map.containsObject( MapController.PHYSICS_LAYER,
                         position, 2 ) )
                     {
                         SingletonBehaviour<AudioManager>.Instance.playDistanceSound( "Hunter/Land", m_controller.player.position,
@@ -247,18 +247,18 @@ public class Entity : MonoBehaviour
         // Only layer-1 entities with the ENEMY or PLAYER bit push doors. The Player pushes a door
         // in its own tile (object 8 moving right, 16 moving left); everyone pushes an object-4
         // door in the next tile.
-        if( layer == 1 )
+        if( layer == MapController.ENTITY_LAYER )
         {
             if( ( id & ( ENEMY | PLAYER ) ) != 0 )
             {
                 Door door = null;
                 if( id.Equals( PLAYER ) && direction.Equals( Vector2.right )
-                    && m_map.containsObject( 0, position, 8 ) )
+                    && m_map.containsObject( MapController.PHYSICS_LAYER, position, 8 ) )
                 {
-                    door = m_map.getEntity( 0, position ) as Door;
+                    door = m_map.getEntity( MapController.PHYSICS_LAYER, position ) as Door;
                     if( ( door.position.y == position.y )
-                        && m_map.hasEntity( 1, position + Vector2.right ) && door.position.y != ( position.y - 1 )
-                        && m_map.hasEntity( 1, position + Vector2.left ) )
+                        && m_map.hasEntity( MapController.ENTITY_LAYER, position + Vector2.right ) && door.position.y != ( position.y - 1 )
+                        && m_map.hasEntity( MapController.ENTITY_LAYER, position + Vector2.left ) )
                     {
                         // The Player does not push a door on its own row when both side tiles in
                         // layer 1 are occupied.
@@ -267,25 +267,25 @@ public class Entity : MonoBehaviour
                     door.push( Vector2.right );
                 }
                 else if( id.Equals( PLAYER ) && direction.Equals( Vector2.left )
-                    && m_map.containsObject( 0, position, 16 ) )
+                    && m_map.containsObject( MapController.PHYSICS_LAYER, position, 16 ) )
                 {
-                    door = m_map.getEntity( 0, position ) as Door;
+                    door = m_map.getEntity( MapController.PHYSICS_LAYER, position ) as Door;
                     if( ( door.position.y == position.y )
-                        && m_map.hasEntity( 1, position + Vector2.right ) && door.position.y != ( position.y - 1 )
-                        && m_map.hasEntity( 1, position + Vector2.left ) )
+                        && m_map.hasEntity( MapController.ENTITY_LAYER, position + Vector2.right ) && door.position.y != ( position.y - 1 )
+                        && m_map.hasEntity( MapController.ENTITY_LAYER, position + Vector2.left ) )
                     {
                         return;
                     }
                     door.push( Vector2.left );
                 }
-                else if( direction.Equals( Vector2.right ) && m_map.containsObject( 0, position + Vector2.right, 4 ) )
+                else if( direction.Equals( Vector2.right ) && m_map.containsObject( MapController.PHYSICS_LAYER, position + Vector2.right, 4 ) )
                 {
-                    door = m_map.getEntity( 0, position + Vector2.right ) as Door;
+                    door = m_map.getEntity( MapController.PHYSICS_LAYER, position + Vector2.right ) as Door;
                     door.push( Vector2.right );
                 }
-                else if( direction.Equals( Vector2.left ) && m_map.containsObject( 0, position + Vector2.left, 4 ) )
+                else if( direction.Equals( Vector2.left ) && m_map.containsObject( MapController.PHYSICS_LAYER, position + Vector2.left, 4 ) )
                 {
-                    door = m_map.getEntity( 0, position + Vector2.left ) as Door;
+                    door = m_map.getEntity( MapController.PHYSICS_LAYER, position + Vector2.left ) as Door;
                     door.push( Vector2.left );
                 }
             }

@@ -26,11 +26,11 @@ public class Golem : Character
 
     public override void planMove()
     {
-        float investigativePos = m_controller.player.position.x;
+        float playerX = m_controller.player.position.x;
 
         // Player is facing away from the enemy
-        if ( ( position.x >= investigativePos && m_controller.player.looking.Equals( Vector2.left ) ) 
-            || ( position.x <= investigativePos && m_controller.player.looking.Equals( Vector2.right ) ) )
+        if ( ( position.x >= playerX && m_controller.player.looking.Equals( Vector2.left ) ) 
+            || ( position.x <= playerX && m_controller.player.looking.Equals( Vector2.right ) ) )
         {
             killPatrol();
         }
@@ -42,11 +42,11 @@ public class Golem : Character
 
     public override void animate()
     {
-        float investigativePos = m_controller.player.position.x;
+        float playerX = m_controller.player.position.x;
 
         // Player is facing the enemy
-        bool playerFacing = !( position.x >= investigativePos && m_controller.player.looking.Equals( Vector2.left ) 
-            || ( position.x <= investigativePos && m_controller.player.looking.Equals( Vector2.right ) ) );
+        bool playerFacing = !( position.x >= playerX && m_controller.player.looking.Equals( Vector2.left ) 
+            || ( position.x <= playerX && m_controller.player.looking.Equals( Vector2.right ) ) );
 
         if( m_stateController.current.Equals( GameStateDefinition.ENEMY_MOVE ) )
         {

@@ -26,11 +26,11 @@ public class Grid{
 			{
 				Vector2 pos = new Vector2(i, j);
 				
-				Entity entFloor = p_map.getEntity(0, pos);
+				Entity entFloor = p_map.getEntity(MapController.PHYSICS_LAYER, pos);
 				bool floorBlocks = entFloor != null && (entFloor.id & 549) != 0x0;
 				
-				Entity entWall = p_map.getEntity(1, pos);
-				bool entityBlocks = entWall != null && (entWall.id & 1) == 0x0;
+				Entity entOccupant = p_map.getEntity(MapController.ENTITY_LAYER, pos);
+				bool entityBlocks = entOccupant != null && (entOccupant.id & Entity.PLAYER) == 0x0;
 
 				// A cell is blocked when its floor entity matches mask 549 or a wall entity exists
 				// with bit 0 clear; cells empty on both layers are walkable.

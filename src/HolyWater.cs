@@ -20,7 +20,7 @@ public class HolyWater : Entity
 
     public override void checkCollision( bool init = false )
     {
-        Entity entity = m_map.getEntity( 1, position );
+        Entity entity = m_map.getEntity( MapController.ENTITY_LAYER, position );
         // A Chaser sharing the tile is hit, and the water splashes.
         if( entity && entity is Chaser )
         {
@@ -34,14 +34,14 @@ public class HolyWater : Entity
         direction = Vector2.down;
         // Any layer-0 entity or enemy directly below ends the fall. Only checkCollision on a
         // shared tile hits a Chaser.
-        Entity wall = m_map.getEntity( 0, position + Vector2.down );
+        Entity wall = m_map.getEntity( MapController.PHYSICS_LAYER, position + Vector2.down );
         if( wall != null )
         {
             death();
             return;
         }
 
-        Entity entity = m_map.getEntity( 1, position + Vector2.down );
+        Entity entity = m_map.getEntity( MapController.ENTITY_LAYER, position + Vector2.down );
         if( entity != null )
         {
             if( ( entity.id & ENEMY ) != 0 )

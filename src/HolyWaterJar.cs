@@ -19,7 +19,7 @@ public class HolyWaterJar : Entity
 
         id = 32;
         // Layer is forced to 0 after base init, so order 6 gives 94 here.
-        layer = 0;
+        layer = MapController.PHYSICS_LAYER;
         setRenderOrder( 6 );
     }
 
@@ -32,7 +32,7 @@ public class HolyWaterJar : Entity
     public override void checkCollision( bool init = false )
     {
         // Any layer-1 entity standing on the switch tile presses it.
-        Entity entity = m_map.getEntity( 1, m_switchPos );
+        Entity entity = m_map.getEntity( MapController.ENTITY_LAYER, m_switchPos );
 
         if ( null != entity )
         {

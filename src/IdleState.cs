@@ -43,7 +43,7 @@ public class IdleState : GameState
             bool canMove = false;
             Crate crate = null;
 
-            if ((input & 60) != 0) {
+            if ((input & (SwipeDirection.UP | SwipeDirection.DOWN | SwipeDirection.LEFT | SwipeDirection.RIGHT)) != 0) {
                 if (m_promptOpen) {
                     m_controller.closePrompt();
                     m_promptOpen = false;
@@ -57,8 +57,8 @@ public class IdleState : GameState
                 Character hitCharacter = null;
 
                 // Check for a crate to move
-                if (!canMove && ((input & 48) != 0) && m_map.hasEntity(1, m_player.position + m_player.direction)) {
-                    Entity entity = m_map.getEntity(1, m_player.position + m_player.direction);
+                if (!canMove && ((input & (SwipeDirection.LEFT | SwipeDirection.RIGHT)) != 0) && m_map.hasEntity(MapController.ENTITY_LAYER, m_player.position + m_player.direction)) {
+                    Entity entity = m_map.getEntity(MapController.ENTITY_LAYER, m_player.position + m_player.direction);
 
                     if (entity is Crate) {
                         crate = entity as Crate;
@@ -102,7 +102,7 @@ public class IdleState : GameState
                     m_player.planMove();
 
                     // was this an upwards jump?  if so make sure we didn't just get rebounded by diving pod
-                    if (m_player.direction.Equals(Vector2.up) && !m_map.containsObject(0, lastPlayerPosition, 2)) {
+                    if (m_player.direction.Equals(Vector2.up) && !m_map.containsObject(MapController.PHYSICS_LAYER, lastPlayerPosition, 2)) {
                         AudioManager.Instance.play("Hunter/Jump", 0);
                     } else if (crate != null) {
                         AudioManager.Instance.play("Crate/Move", 0);
@@ -115,12 +115,12 @@ public class IdleState : GameState
 
                     m_player.stakeShake = 0;
                 }
-            } else if ((input & 2) != 0) {
+            } else if ((input & SwipeDirection.TAP) != 0) {
                 m_map.createUndoPoint();
 
                 // The stake leaves the player's cell in the facing direction, not the input
                 // direction.
-                m_map.createMissile(1, m_player.position, m_player.looking, 1);
+                m_map.createMissile(1, m_player.position, m_player.looking, Entity.PLAYER);
                 AudioManager.Instance.play("Hunter/Shoot", 0);
                 m_player.reloading = true;
 

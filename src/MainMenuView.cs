@@ -167,25 +167,25 @@ public class MainMenuView : View
         m_settingsOpen = true;
 
         // Panel starts at double size and invisible, then scales and fades in over half a second.
-        m_settingsContent.localScale = Vector3.one * 2;
+        m_settingsContent.localScale = Vector3.one * POPUP_IN_SCALE;
         m_settingsCanvas.alpha = 0;
         m_settingsBackground.alpha = 0;
 
         m_settingsMenu.gameObject.SetActive(true);
 
-        m_settingsContent.DOScale(1, 0.5f).SetEase(Ease.OutBack);
-        m_settingsCanvas.DOFade(1, 0.5f);
-        m_settingsBackground.DOFade(1, 0.5f);
+        m_settingsContent.DOScale(1, POPUP_ANIMATION_LENGTH).SetEase(Ease.OutBack);
+        m_settingsCanvas.DOFade(1, POPUP_ANIMATION_LENGTH);
+        m_settingsBackground.DOFade(1, POPUP_ANIMATION_LENGTH);
     }
 
     private void onCloseButton()
     {
         m_settingsOpen = false;
-        m_settingsContent.DOScale(2, 0.5f).SetEase(Ease.InBack);
-        m_settingsBackground.DOFade(0, 0.5f);
+        m_settingsContent.DOScale(POPUP_IN_SCALE, POPUP_ANIMATION_LENGTH).SetEase(Ease.InBack);
+        m_settingsBackground.DOFade(0, POPUP_ANIMATION_LENGTH);
         // The panel is deactivated only once the fade-out ends, so the closing animation stays
         // visible.
-        m_settingsCanvas.DOFade(0, 0.5f).OnComplete(()=> m_settingsMenu.gameObject.SetActive(false));
+        m_settingsCanvas.DOFade(0, POPUP_ANIMATION_LENGTH).OnComplete(()=> m_settingsMenu.gameObject.SetActive(false));
     }
 
     private void onToggleMusic(bool isOn)

@@ -256,7 +256,7 @@ public class MapController : MonoBehaviour
                     l_stake.SetParent(transform);
                     l_stake.name = "Stake";
                     l_missile = l_stake.GetComponent<Missile>();
-                    l_missile.team = 1;
+                    l_missile.team = Entity.PLAYER;
                     l_missile.initialize(m_controller, MapController.PLAYER_MISSILE_LAYER);
                     l_missile.id = p_id;
                     l_missile.looking = l_missile.direction = p_looking;
@@ -278,7 +278,7 @@ public class MapController : MonoBehaviour
                     l_fire.SetParent(transform);
                     l_fire.name = "Fireball";
                     l_missile = l_fire.GetComponent<Missile>();
-                    l_missile.team = 2;
+                    l_missile.team = Entity.ENEMY;
                     l_missile.initialize(m_controller, MapController.ENEMY_MISSILE_LAYER);
                     l_missile.id = p_id;
                     l_missile.looking = l_missile.direction = p_looking;

@@ -10,7 +10,7 @@ public class Missile : Entity
         m_animator.Play("IDLE");
 
         // Team 1 missiles stay hidden wherever a sprite mask covers them, until they pin.
-        if (team == 1) {
+        if (team == PLAYER) {
             
             m_renderer.maskInteraction = SpriteMaskInteraction.VisibleOutsideMask;
         }
@@ -21,9 +21,9 @@ public class Missile : Entity
         // Team 2 art faces the other way, so its horizontal flip is inverted. Up and down only
         // rotate.
         if (looking.Equals(Vector2.right)) {
-            transform.localScale = team == 2 ? new Vector3(-1, 1, 1) : Vector3.one;
+            transform.localScale = team == ENEMY ? new Vector3(-1, 1, 1) : Vector3.one;
         } else if (looking.Equals(Vector2.left)) {
-            transform.localScale = team == 2 ? Vector3.one : new Vector3(-1, 1, 1);
+            transform.localScale = team == ENEMY ? Vector3.one : new Vector3(-1, 1, 1);
         } else if (looking.Equals(Vector2.up)) {
             transform.eulerAngles = new Vector3(0, 0, 270);
         } else if (looking.Equals(Vector2.down)) {
@@ -76,7 +76,7 @@ public class Missile : Entity
 
         if (l_wall != null && (l_wall.id & Entity.WALL) != 0) {
             // Only team 1 missiles with id 1 pin into walls. Every other missile breaks.
-            if (team == 1 && id == 1 && (l_wall.id & Entity.BREAKABLE_WALL) == 0) {
+            if (team == PLAYER && id == 1 && (l_wall.id & Entity.BREAKABLE_WALL) == 0) {
                 pin();
             } else {
                 death();
@@ -131,7 +131,7 @@ public class Missile : Entity
         m_animator.Play("DEATH");
         m_renderer.sortingOrder = 3010;
 
-        if (team == 1 && id == 1) {
+        if (team == PLAYER && id == 1) {
             AudioManager.Instance.playDistanceSound("Stake/Death", m_controller.player.position, position, 8, 1);
         } else {
             AudioManager.Instance.playDistanceSound("Fireball/Death", m_controller.player.position, position, 8, 0.5f);

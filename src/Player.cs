@@ -60,7 +60,7 @@ public class Player : Character
         id = PLAYER;
         setRenderOrder(0);
         lastDirection = Vector2.zero;
-        team = 1;
+        team = PLAYER;
         falls = true;
         reloading = false;
         looking = transform.localScale.x > 0 ? Vector2.right : Vector2.left;

@@ -34,7 +34,7 @@ public class Portcullis : Entity
         base.initialize(p_controller, p_layer);
         id = NO_STAKE_WALL;
         layer = MapController.PHYSICS_LAYER;
-        team = 1;
+        team = PLAYER;
         direction = Vector2.zero;
         setRenderOrder(0);
         m_portcullis.sortingOrder = m_renderer.sortingOrder - 1;
@@ -120,7 +120,7 @@ public class Portcullis : Entity
         if (m_length > -1) {
             // Target height is length plus head: 3 cells gives 4.15625, approached by 1/3 per
             // render call.
-            float sizeY = 1f * m_length;
+            float sizeY = PORTCULLIS_BODY_LENGTH * m_length;
             if (m_portcullis.size.y != sizeY + PORTCULLIS_HEAD_LENGTH) {
                 Vector2 size = new Vector2(m_portcullis.size.x, sizeY + PORTCULLIS_HEAD_LENGTH);
                 m_portcullis.size = Vector2.MoveTowards(m_portcullis.size, size, 0.333333f);

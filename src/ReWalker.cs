@@ -17,7 +17,7 @@ public class ReWalker : Character
         base.initialize(p_controller, p_layer);
         falls = true;
         patrolling = true;
-        team = 2;
+        team = ENEMY;
         setRenderOrder(4);
         m_reverseFlip = true;
         m_animateDeath = false;

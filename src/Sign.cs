@@ -14,7 +14,7 @@ public class Sign : Entity {
     public override void initialize(GameController p_controller, int p_layer) {
         base.initialize(p_controller, p_layer);
         id = 0x1000;
-        layer = 0;
+        layer = MapController.PHYSICS_LAYER;
 
         m_tutorialAnimator.gameObject.SetActive(false);
         // setup must run before checkCollision, which branches on the tutorial number it picks.

@@ -10,11 +10,11 @@ public class SpawnWalker : Entity {
     public override void initialize(GameController p_controller, int p_layer) {
         base.initialize(p_controller, p_layer);
         id = 0x400;
-        layer = 0;
+        layer = MapController.PHYSICS_LAYER;
 
         m_spawning = false;
 
-        team = 2;
+        team = ENEMY;
         setRenderOrder(6);
     }
 
@@ -24,8 +24,8 @@ public class SpawnWalker : Entity {
         }
 
         if (m_spawning) {
-            Entity entity = m_map.getEntity(1, position);
-            Entity playerMissile = m_map.getEntity(2, position);
+            Entity entity = m_map.getEntity(MapController.ENTITY_LAYER, position);
+            Entity playerMissile = m_map.getEntity(MapController.PLAYER_MISSILE_LAYER, position);
 
             // Waits until layers 1 and 2 are both empty here; the walker heads to the player's
             // side, left when level.
@@ -40,9 +40,9 @@ public class SpawnWalker : Entity {
                 m_animator.Play("CLOSE");
             }
         } else {
-            Entity other = m_map.getEntity(1, position);
-            // Only a layer-1 entity whose id has bit 0x1 set opens it.
-            if (other != null && (other.id & 0x1) != 0) {
+            Entity other = m_map.getEntity(MapController.ENTITY_LAYER, position);
+            // Only a layer-1 entity whose id has the PLAYER bit set opens it.
+            if (other != null && (other.id & PLAYER) != 0) {
                 m_spawning = true;
                 m_animator.Play("OPEN");
                 AudioManager.Instance.play("Vampire/Spawn", 0);

@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Input flags from InputController: a tap, or a swipe along its main axis. IdleState tests them
-/// as a mask (60 = any swipe, 48 = a horizontal one, 2 = a tap).
+/// as a mask.
 /// </summary>
 public static class SwipeDirection
 {

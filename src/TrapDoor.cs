@@ -12,7 +12,7 @@ public class TrapDoor : Entity {
     public override void initialize(GameController p_controller, int p_layer) {
         base.initialize(p_controller, p_layer);
         id = 0x20;
-        layer = 0;
+        layer = MapController.PHYSICS_LAYER;
         setRenderOrder(6);
     }
 
@@ -26,7 +26,7 @@ public class TrapDoor : Entity {
     }
 
     public override void checkCollision(bool init = false) {
-        Entity entity = m_map.getEntity(1, m_switchPos);
+        Entity entity = m_map.getEntity(MapController.ENTITY_LAYER, m_switchPos);
 
         if (null != entity) {
             if (!m_open) {

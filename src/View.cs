@@ -58,7 +58,7 @@ public class View : MonoBehaviour
 
     protected void doPopupOutAnimation(RectTransform p_content, CanvasGroup p_canvas, CanvasGroup p_background, System.Action onComplete)
     {
-        p_content.DOScale(2, POPUP_ANIMATION_LENGTH).SetEase(Ease.InBack);
+        p_content.DOScale(POPUP_IN_SCALE, POPUP_ANIMATION_LENGTH).SetEase(Ease.InBack);
         p_background.DOFade(0, POPUP_ANIMATION_LENGTH);
         // The callback is tied to the content fade, which has the same length as the scale and
         // background tweens.

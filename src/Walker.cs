@@ -8,7 +8,7 @@ public class Walker : Character {
         falls = true;
         patrolling = true;
 
-        team = 2;
+        team = ENEMY;
         setRenderOrder(4);
 
         // Initial facing comes from the prefab's horizontal scale.
