@@ -32,8 +32,8 @@ public class Grid{
 				Entity entOccupant = p_map.getEntity(MapController.ENTITY_LAYER, pos);
 				bool entityBlocks = entOccupant != null && (entOccupant.id & Entity.PLAYER) == 0x0;
 
-				// A cell is blocked when its floor entity matches mask 549 or a wall entity exists
-				// with bit 0 clear; cells empty on both layers are walkable.
+				// A cell is blocked when its floor entity matches mask 549 or an entity without the
+				// PLAYER id bit stands in it; cells empty on both layers are walkable.
 				bool walkable = !floorBlocks && !entityBlocks;
 				
 				grid.nodes[i, j] = new Node(walkable, pos, i, j);
